@@ -1,0 +1,154 @@
+using System.Security.Cryptography;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using MiniJSON;
+
+public class VKHelper : MonoBehaviour, SocialInterface {
+
+	protected bool initialized;
+	private bool lastLogined;
+
+	private VKHelper() {
+		StartCoroutine("Refresh");
+	}
+
+	private void Init() {
+		try {
+			initialized = true;
+			Logging.Log("[VKHelper] Init");
+		} catch {
+			Logging.LogWarning("[VKHelper] Init dropped");
+		}
+	}
+
+	private void OnDestroy() {
+	}
+
+	private IEnumerator Refresh() {
+		yield return new WaitForSeconds(1.0f);
+		try {
+			if (!initialized) {
+				Init();
+			} 
+			if (lastLogined != IsLogined) {
+				lastLogined = IsLogined;
+				callOnLoginedIn(lastLogined);
+			}
+			StartCoroutine("Refresh");
+		} catch {
+			Logging.LogWarning("[VKHelper] Refresh dropped");
+		}
+	}
+
+	private void callOnLoginedIn(bool state) {
+		Singleton<SocialNetwork>.Instance.LoginedIn(state);
+	}
+
+	public string SocialPref() {
+		return "vk";
+	}
+
+	private void OnInitComplete() {
+		Logging.Log("[VKHelper] OnInitComplete Is user logged in? " + IsLogined);
+	}
+
+	private void OnHideUnity(bool isGameShown) {
+		Logging.Log("[VKHelper] Is game showing? " + isGameShown);
+	}
+
+	public bool IsLogined {
+		get {
+			return false;
+		}
+	}
+
+	public void Login() {
+		try {
+		} catch {
+			Logging.LogWarning("[VKHelper] Login dropped");
+		}
+	}
+
+	private void LoginCallback(bool success) {
+		callOnLoginedIn (success);
+	}
+
+	public void Logout() {
+		try {
+			callOnLoginedIn(IsLogined);
+		} catch {
+			Logging.LogWarning("[VKHelper] Logout dropped");
+		}
+	}
+
+	public void MakePurchase(string name, string description, string code, int price, string _params) {
+		Logging.Log("[VKHelper] MakePurchase");
+	}
+
+	public bool InviteFriends(string title, string message, string selected_uids, string objectID) {
+		try {
+		} catch {
+			Logging.LogWarning("[VKHelper] InviteFriends dropped");
+		}
+		return false;
+	}
+
+	public bool SendMessages(string title, string message, string selected_uids, string objectID, bool send) {
+		try {
+		} catch {
+			Logging.LogWarning("[VKHelper] SendMessages dropped");
+		}
+		return false;
+	}
+
+	public void Share(string link, string linkName, string linkCaption, string linkDescription, string picture) {
+		try {
+		} catch {
+			Logging.LogWarning("[VKHelper] Share dropped");
+		}
+	}
+
+	public void RequestSocialFriends() {
+		try {
+		} catch {
+			Logging.LogWarning("[VKHelper] RequestSocialFriends dropped");
+		}
+	}
+
+	public void GetSocialFriends(string result) {
+		AddSocialFriends(result, true);
+	}
+
+	public void GetAppFriends(string result) {
+		AddSocialFriends(result, true);
+	}
+
+	private void AddSocialFriends(string data, bool onGame) {
+		Logging.Log("[VKHelper] AddSocialFriends: " + data);
+	}
+
+	public void RequestSocialUser() {
+		try {
+		} catch {
+			Logging.LogWarning("[VKHelper] RequestSocialUser dropped");
+		}
+	}
+
+	public void GetSocialUser(string data) {
+		Logging.Log("[VKHelper] GetSocialUser: " + data);
+	}
+
+	private Dictionary<string, object> Parse(string data) {
+		try {
+			return Json.Deserialize(data) as Dictionary<string, object>;
+		} catch {
+			Logging.LogWarning("[VKHelper] Parse dropped\ndata: " + data);
+		}
+		return new Dictionary<string, object>();
+	}
+
+	public void ClearGifts() {
+	}
+
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class Logging : MonoBehaviour {
+    public static void Log(object message) {
+    }
+
+    public static void LogError(object message) {
+        Debug.LogError(message);
+    }
+
+    public static void LogException(System.Exception exception) {
+        Debug.LogException(exception);
+    }
+
+    public static void LogWarning(object message) {
+        Debug.LogWarning(message);
+    }
+}
