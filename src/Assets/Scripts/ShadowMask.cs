@@ -24,7 +24,7 @@ public class ShadowMask : Singleton<ShadowMask> {
 		}
 	}
 	
-	public void SetVisibleMask(Transform on,bool value,float depth){
+	public void SetVisibleMask(Transform on,bool value,float depth = 0f){
 		mask.SetBool ("visible",value);
 		if (on!=null) {
 			Vector3 v= transform.position;

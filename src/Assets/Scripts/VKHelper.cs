@@ -59,12 +59,13 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public bool IsLogined {
 		get {
-			return false;
+			return VKSdk.IsLoggedIn;
 		}
 	}
 
 	public void Login() {
 		try {
+			VKSdk.Login(LoginCallback);
 		} catch {
 			Logging.LogWarning("[VKHelper] Login dropped");
 		}
@@ -76,6 +77,7 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public void Logout() {
 		try {
+			VKSdk.Logout();
 			callOnLoginedIn(IsLogined);
 		} catch {
 			Logging.LogWarning("[VKHelper] Logout dropped");
@@ -88,6 +90,7 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public bool InviteFriends(string title, string message, string selected_uids, string objectID) {
 		try {
+			return VKSdk.Invite(selected_uids, title + ": " + message);
 		} catch {
 			Logging.LogWarning("[VKHelper] InviteFriends dropped");
 		}
@@ -96,6 +99,7 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public bool SendMessages(string title, string message, string selected_uids, string objectID, bool send) {
 		try {
+			return VKSdk.Message(selected_uids, title + ": " + message);
 		} catch {
 			Logging.LogWarning("[VKHelper] SendMessages dropped");
 		}
@@ -104,6 +108,7 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public void Share(string link, string linkName, string linkCaption, string linkDescription, string picture) {
 		try {
+			VKSdk.Share(link, linkName + " - " + linkDescription);
 		} catch {
 			Logging.LogWarning("[VKHelper] Share dropped");
 		}
@@ -111,6 +116,8 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public void RequestSocialFriends() {
 		try {
+			GetSocialFriends(VKSdk.Friends(false));
+			GetAppFriends(VKSdk.Friends(true));
 		} catch {
 			Logging.LogWarning("[VKHelper] RequestSocialFriends dropped");
 		}
@@ -126,10 +133,12 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	private void AddSocialFriends(string data, bool onGame) {
 		Logging.Log("[VKHelper] AddSocialFriends: " + data);
+		Singleton<SocialNetwork>.Instance.AddFriends(Parse(data), onGame);
 	}
 
 	public void RequestSocialUser() {
 		try {
+			GetSocialUser(VKSdk.User());
 		} catch {
 			Logging.LogWarning("[VKHelper] RequestSocialUser dropped");
 		}
@@ -137,6 +146,7 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 
 	public void GetSocialUser(string data) {
 		Logging.Log("[VKHelper] GetSocialUser: " + data);
+		Singleton<SocialNetwork>.Instance.SetUser(Parse(data));
 	}
 
 	private Dictionary<string, object> Parse(string data) {

@@ -383,7 +383,7 @@ public class WindowHelpYourFriends : LastWindowBehavior<WindowHelpYourFriends>
 		catch { Logging.LogWarning("[WindowHelpYourFriends] SendInvites dropped"); return new List<RequestsData>(); }
 	}
 
-	public static void SendInvites(string prefix, List<RequestsData> mails, bool send)
+	public static void SendInvites(string prefix, List<RequestsData> mails, bool send = false)
 	{
 		try
 		{
@@ -421,7 +421,7 @@ public class WindowHelpYourFriends : LastWindowBehavior<WindowHelpYourFriends>
 		catch { Logging.LogWarning("[WindowHelpYourFriends] SendInvites dropped"); }
 	}
 
-	public static List<string> SelectedUIDs(List<RequestsData> mails, string item, bool gameUID, bool inGame, bool outGame)
+	public static List<string> SelectedUIDs(List<RequestsData> mails, string item, bool gameUID = true, bool inGame = true, bool outGame = true)
 	{
 		try
 		{

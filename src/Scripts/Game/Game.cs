@@ -399,7 +399,7 @@ public class Game : Singleton<Game> {
 		}
     }
 
-    public static void LoadLevel(string level, bool clearCash)
+    public static void LoadLevel(string level, bool clearCash = true)
     {
         try {
             Singleton <ShadowMask>.Instance.SetVisibleMask (null, false, 0);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Vungle;
 
 public class AdsManager : Singleton<AdsManager>
 {

@@ -33,7 +33,7 @@ public class SpecialEffectsHelper : Singleton<SpecialEffectsHelper>
 		return null;
 	}
 	
-	public void InstantiateText(Transform parent, TextSetter prefab_effect, Vector3 position, string text, float deltaDepth)
+	public void InstantiateText(Transform parent, TextSetter prefab_effect, Vector3 position, string text, float deltaDepth = 0f)
 	{
 		try
 		{	

@@ -15,7 +15,7 @@ public class NetworkHelper : Singleton<NetworkHelper> {
 		yield return new WaitForSeconds(0.1f);
 	}
 
-	public void SendRequest(string urlPostfix, Action<Dictionary<string,object>> callback, bool post, object body) {
+	public void SendRequest(string urlPostfix, Action<Dictionary<string,object>> callback, bool post = false, object body = null) {
 		try {
 			Singleton<StatInformer>.Instance.RequestsSended++;
 
@@ -26,7 +26,7 @@ public class NetworkHelper : Singleton<NetworkHelper> {
 		}
 	}
 
-	public void LoadSprite(string icon, Action<Sprite> callback, string MD5, bool fullPath, string fileName) {
+	public void LoadSprite(string icon, Action<Sprite> callback, string MD5 = "", bool fullPath = false, string fileName = "") {
 		try {
 			string spriteUrl = fullPath ? icon : SharedConfig.AssetImagePath() + "/" + icon;
 			ImageCache.LoadSprite(spriteUrl, callback, MD5, fileName);

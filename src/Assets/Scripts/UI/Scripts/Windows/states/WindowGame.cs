@@ -73,7 +73,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
 			return this.showedItems;
 		}
 	}
-	public List<GameItem> CurrentItems(bool changed, bool blocked, bool stone){
+	public List<GameItem> CurrentItems(bool changed, bool blocked = false, bool stone = false){
 		List<GameItem> res = new List<GameItem>();
 		foreach(GameItem item in this.showedItems){
 			if (!changed || item.Changed) {
@@ -828,7 +828,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
 		return this.CurrentLastItems(true, true).Count >= itemsCount;
 	}
 
-    public List<GameItemData> CurrentLastItems(bool withChanged, bool withStone){
+    public List<GameItemData> CurrentLastItems(bool withChanged = false, bool withStone = false){
         List<GameItemData> res = new List<GameItemData>();
         if (this.levelItems != null) {
             foreach(GameItemData item in this.levelItems){

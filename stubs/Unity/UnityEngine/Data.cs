@@ -1,0 +1,165 @@
+// Stand-in for Unity's engine (UnityEngine): components and assets that only hold data here (nothing is drawn or heard):
+// textures, sprites, audio, text meshes, animators, cameras, particles, renderers, colliders, GUI, Input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+namespace UnityEngine {
+	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+	public class Texture : Object {
+		internal int w, h;
+		public virtual int width => w;
+		public virtual int height => h;
+	}
+
+	public sealed class Texture2D : Texture {
+		byte[] data;
+		public Texture2D(int width, int height) { w = width; h = height; }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
+
+		// Keeps the encoded bytes and takes the size from the PNG header; anything else gives Unity's 8x8 error texture.
+		public bool LoadImage(byte[] data) {
+			bool png = data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
+			this.data = png ? data : null;
+			w = png ? Big(data, 16) : 8;
+			h = png ? Big(data, 20) : 8;
+			return png;
+		}
+		public byte[] EncodeToPNG() => data ?? BlankPng(Math.Max(1, w), Math.Max(1, h));
+
+		static int Big(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
+		static byte[] BlankPng(int width, int height) {
+			var ms = new MemoryStream();
+			ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+			var ihdr = new byte[13];
+			Put(ihdr, 0, width); Put(ihdr, 4, height);
+			ihdr[8] = 8; ihdr[9] = 6;
+			Chunk(ms, "IHDR", ihdr);
+			var pixels = new MemoryStream();
+			using (var z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
+				for (int y = 0; y < height; y++) z.Write(new byte[1 + width * 4]);
+			Chunk(ms, "IDAT", pixels.ToArray());
+			Chunk(ms, "IEND", new byte[0]);
+			return ms.ToArray();
+		}
+		static void Put(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
+		static void Chunk(Stream s, string type, byte[] body) {
+			var b = new byte[body.Length + 12];
+			Put(b, 0, body.Length);
+			for (int i = 0; i < 4; i++) b[4 + i] = (byte)type[i];
+			body.CopyTo(b, 8);
+			uint c = 0xFFFFFFFF;
+			for (int i = 4; i < body.Length + 8; i++) {
+				c ^= b[i];
+				for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
+			}
+			Put(b, body.Length + 8, (int)~c);
+			s.Write(b);
+		}
+	}
+
+	public sealed class Sprite : Object {
+		Sprite() { }
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public Vector2 pivot { get; private set; }
+		public float pixelsPerUnit { get; private set; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) {
+			if (texture == null) throw new ArgumentNullException(nameof(texture));
+			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+		}
+	}
+
+	public sealed class AudioClip : Object {
+		AudioClip() { }
+		public float length { get; private set; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+			new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0 };
+	}
+
+	public sealed class AudioSource : Behaviour {
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public bool mute { get; set; }
+		public float volume { get; set; } = 1;
+		public bool isPlaying { get; private set; }
+		public void Play() => isPlaying = clip != null;
+		public void Stop() => isPlaying = false;
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+	}
+
+	public sealed class TextMesh : Component {
+		public string text { get; set; } = "";
+		public Color color { get; set; } = Color.white;
+	}
+
+	public sealed class Animator : Behaviour {
+		readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		internal string state;
+		public float speed { get; set; } = 1;
+		T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T t ? t : default;
+		public bool GetBool(string name) => Get<bool>(name);
+		public int GetInteger(string name) => Get<int>(name);
+		public float GetFloat(string name) => Get<float>(name);
+		public void SetBool(string name, bool value) { values[name] = value; Engine.AnimatorSet(this, name); }
+		public void SetInteger(string name, int value) { values[name] = value; Engine.AnimatorSet(this, name); }
+		public void SetFloat(string name, float value) => values[name] = value;
+		public void SetTrigger(string name) { values[name] = true; Engine.AnimatorSet(this, name); }
+		public void ResetTrigger(string name) => values[name] = false;
+		public void Play(string stateName) => Play(stateName, -1, 0);
+		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; Engine.AnimatorSet(this, stateName); }
+	}
+
+	public sealed class Animation : Behaviour {
+		public bool isPlaying { get; private set; }
+		public bool Play() => isPlaying = true;
+		public bool Play(string animation) => isPlaying = true;
+		public void Stop() => isPlaying = false;
+	}
+
+	public sealed class Camera : Behaviour {
+		public float orthographicSize { get; set; } = 5;
+		public float aspect { get; set; } = 16f / 9f;
+		public static Camera main => Engine.Find(typeof(Camera)).Cast<Camera>().Where(c => c.enabled).OrderBy(c => c.tag == "MainCamera" ? 0 : 1).FirstOrDefault();
+		public Vector3 ViewportToWorldPoint(Vector3 position) {
+			var p = transform.position;
+			return new Vector3(p.x + (position.x - 0.5f) * 2 * orthographicSize * aspect, p.y + (position.y - 0.5f) * 2 * orthographicSize, p.z + position.z);
+		}
+	}
+
+	[RequireComponent(typeof(ParticleSystemRenderer))]
+	public sealed class ParticleSystem : Component {
+		public float startLifetime { get; set; } = 5;
+		public bool isPlaying { get; private set; }
+		public void Play() => isPlaying = true;
+		public void Stop() => isPlaying = false;
+	}
+
+	public class Renderer : Component {
+		public bool enabled { get; set; } = true;
+	}
+	public sealed class SpriteRenderer : Renderer {
+		public Sprite sprite { get; set; }
+		public Color color { get; set; } = Color.white;
+	}
+	public sealed class ParticleSystemRenderer : Renderer { }
+
+	public class Collider2D : Behaviour { }
+	public sealed class BoxCollider2D : Collider2D { }
+
+	public sealed class GUIStyle {
+		public static implicit operator GUIStyle(string str) => new GUIStyle();
+	}
+	public static class GUI {
+		public static void Label(Rect position, string text) { }
+		public static void Label(Rect position, string text, GUIStyle style) { }
+	}
+
+	public static class Input {
+		public static Vector3 mousePosition { get; internal set; }
+	}
+}

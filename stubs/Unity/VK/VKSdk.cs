@@ -1,0 +1,48 @@
+// Stand-in for the VK sign-in SDK: signs in one local player with the friends in VK/friends.json; invites, messages and shares are kept and printed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+
+public static class VKSdk {
+	public static bool IsLoggedIn { get; private set; }
+	public static readonly List<string> Invites = new List<string>(), Messages = new List<string>(), Shares = new List<string>();
+
+	static JsonNode Data() { return JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "VK", "friends.json"))); }
+
+	public static void Login(Action<bool> callback) {
+		IsLoggedIn = true;
+		Debug.Log("[VK] signed in as " + User());
+		callback(true);
+	}
+
+	public static void Logout() {
+		IsLoggedIn = false;
+		Debug.Log("[VK] signed out");
+	}
+
+	// {"id","first_name","last_name","photo"} of the local player; null when signed out
+	public static string User() { return IsLoggedIn ? Data()["user"].ToJsonString() : null; }
+
+	// {"friends":[{"id","first_name","last_name","photo","app"}...]}: all friends, or those who play the game
+	public static string Friends(bool appOnly) {
+		if (!IsLoggedIn) return null;
+		JsonArray list = new JsonArray(Data()["friends"].AsArray().Where(f => !appOnly || (bool)f["app"]).Select(f => f.DeepClone()).ToArray());
+		return new JsonObject { ["friends"] = list }.ToJsonString();
+	}
+
+	public static bool Invite(string uids, string text) { return Keep(Invites, "invite to " + uids + ": " + text); }
+
+	public static bool Message(string uids, string text) { return Keep(Messages, "message to " + uids + ": " + text); }
+
+	public static bool Share(string link, string text) { return Keep(Shares, "share " + link + ": " + text); }
+
+	static bool Keep(List<string> list, string entry) {
+		if (!IsLoggedIn) return false;
+		list.Add(entry);
+		Debug.Log("[VK] " + entry);
+		return true;
+	}
+}
