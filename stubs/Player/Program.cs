@@ -98,7 +98,7 @@ static class Program {
 		return false;
 	}
 
-	// ---- paths: "name" = the first active object of that name, breadth-first; "a/b/c" = down the hierarchy; "name[k]" = the k-th of that name
+	// ---- paths: "name" = the first active object of that name, breadth-first; "a/b/c" = down the hierarchy from a; "name[k]" = the k-th of that name
 	static IEnumerable<GameObject> Kids(GameObject go) {
 		for (int i = 0; i < go.transform.childCount; i++) yield return go.transform.GetChild(i).gameObject;
 	}
@@ -110,7 +110,7 @@ static class Program {
 		for (int i = 0; i < parts.Length; i++) {
 			var m = Regex.Match(parts[i], @"^(.*)\[(\d+)\]$");
 			string name = m.Success ? m.Groups[1].Value : parts[i];
-			var all = (i > 0 ? Kids(cur) : parts.Length > 1 ? EngineHost.Roots() : Live()).Where(g => Named(g, name)).ToList();
+			var all = (i > 0 ? Kids(cur) : Live()).Where(g => Named(g, name)).ToList();
 			cur = m.Success ? all.ElementAtOrDefault(int.Parse(m.Groups[2].Value)) : all.FirstOrDefault(g => g.activeInHierarchy);
 			if (cur == null) return null;
 		}
@@ -141,15 +141,16 @@ static class Program {
 		Console.WriteLine("windows: " + (stack.Count > 0 ? string.Join(", ", stack.Select(s => s.name)) : "(none)"));
 		foreach (var w in scenes.Concat(stack)) {
 			Console.WriteLine(w.name + ":");
-			foreach (var l in Lines(w.gameObject)) Console.WriteLine("  " + l);
+			foreach (var l in Lines(w.gameObject, false)) Console.WriteLine("  " + l);
 		}
-		var others = EngineHost.Roots().Where(r => !so || r != so.transform.root.gameObject).SelectMany(Lines).ToList();
+		// objects out of the scene (tutorial cat, arrow and mask, the shadow mask) are shown and hidden by their clip's "visible"
+		var others = EngineHost.Roots().Where(r => !so || r != so.transform.root.gameObject).SelectMany(r => Lines(r, true)).ToList();
 		if (others.Count > 0) Console.WriteLine("other:");
 		foreach (var l in others) Console.WriteLine("  " + l);
 	}
 
-	static IEnumerable<string> Lines(GameObject go) {
-		if (!go.activeInHierarchy) yield break;
+	static IEnumerable<string> Lines(GameObject go, bool byClip) {
+		if (!go.activeInHierarchy || byClip && go.GetComponent<Animator>() is Animator a && !a.GetBool("visible")) yield break;
 		var tm = go.GetComponent<TextMesh>();
 		string text = tm == null ? "" : (tm.text ?? "").Trim().Replace("\r", "").Replace("\n", "\\n");
 		if (text != "") yield return "text " + PathOf(go) + " \"" + text + "\"";
@@ -158,6 +159,6 @@ static class Program {
 		var box = go.GetComponent<BoxCollider2D>();
 		if (box != null && box.enabled) yield return "button " + PathOf(go);
 		foreach (var k in Kids(go).ToList())
-			foreach (var l in Lines(k)) yield return l;
+			foreach (var l in Lines(k, byClip)) yield return l;
 	}
 }

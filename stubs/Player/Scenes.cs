@@ -114,9 +114,9 @@ static class Scenes {
 		cam.AddComponent<Camera>();
 		top.Add(Filler.Add(cam, typeof(MainCamera)));
 
-		// WIC_MainMenu: the menu is an AutoPanel (its [Signal]s open the map, rules, settings...), the window's panel
+		// WIC_MainMenu: the menu is an AutoPanel beside the login panel (its [Signal]s open the map, rules, settings...), the window's panel
 		var login = (WindowBase)Filler.Windows[typeof(WindowInitialLogin)];
-		login.panels = new[] { (AutoPanel)Filler.Part(Filler.Child(Filler.Body(login), "Menu"), typeof(AutoPanel), 1) };
+		login.panels = new[] { (AutoPanel)Filler.Part(login.gameObject, typeof(AutoPanel), 1) };
 		// WIC_Puzzle: a StageListScroller moves the stage pages, 9 units apart (its page step), WindowStage.stages lists them
 		var map = (WindowStage)Filler.Windows[typeof(WindowStage)];
 		var scroller = (StageListScroller)Filler.Add(Filler.Child(Filler.Body(map), "StageListScroller"), typeof(StageListScroller));
