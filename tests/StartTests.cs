@@ -1,9 +1,16 @@
 using Xunit;
 
 public class StartTests {
+	// issue 10: the preloader loads scene WIC and the main menu shows a new user's profile; a restart on the same data folder keeps it
 	[Fact]
 	public void StartsToTheMainMenu() {
-		string output = new PlayerRun().Run("wait 5", "show");
-		Assert.Contains("scene: WIC_MainMenu", output);
+		var run = new PlayerRun();
+		string first = run.Run("wait 5", "show", "signal WIC_MainMenu GetCoins");
+		Assert.Contains("scene: WIC_MainMenu", first);
+		Assert.Contains("Lives/lifes \"5\"", first);
+		Assert.DoesNotContain("coinsText", first);
+		string second = run.Run("wait 5", "show");
+		Assert.Contains("scene: WIC_MainMenu", second);
+		Assert.Contains("Coins/coinsText \"1000\"", second);
 	}
 }

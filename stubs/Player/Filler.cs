@@ -33,6 +33,8 @@ static class Filler {
 		"WindowGame.gameButton", "WindowGame.catPrefab", "WindowGame.textEffect", "WindowGame.textEffectProps", "PageBar.indicator",
 		"WindowHelpYourFriends.mailItem", "WindowSelectFriends.mailItem", "WindowLuckyWheel.winEffect",
 	};
+	// plain objects the code only switches on and off that stand for art (a piece's won stars, a stage's lock, a quest type's panel, a page's mark): drawn by a placeholder sprite
+	static readonly HashSet<string> Drawn = new HashSet<string> { "PuzzleBehaviour.stars", "Stage.lockedLevel", "WindowQuest.typePanels", "WindowQuestInstructions.typePanels", "PageIndicator.indicate" };
 	// fields whose component sits on the object itself
 	static readonly HashSet<string> Own = new HashSet<string> {
 		"GameItem.animHelper", // it moves the tile itself (the zoom)
@@ -123,6 +125,7 @@ static class Filler {
 		if (single && typeof(MonoBehaviour).IsAssignableFrom(t)) // a part's field of its holder's type points at the holder
 			for (var p = owner.transform.parent; p != null; p = p.parent)
 				if (p.GetComponent(t) is Component a) return a;
+		if (Drawn.Contains(key)) { var g = Child(body, name); g.AddComponent<SpriteRenderer>().sprite = (Sprite)Make(owner, body, typeof(Sprite), name, key, depth, true); return g; }
 		if (Own.Contains(key)) { var c = Add(owner.gameObject, t); if (c != owner) Fill(c, depth + 1); return c; }
 		return depth < MaxDepth ? Part(Child(body, name), t, depth + 1) : null;
 	}

@@ -57,6 +57,7 @@ static class Program {
 			case "tap" when w.Length >= 2: {
 				var go = Find(Rest(1, 0));
 				if (go == null) return "no active object " + Rest(1, 0);
+				if (Cover(go) is GameObject mask) { EngineHost.Tap(mask); Frames(1); return Rest(1, 0) + " is behind " + PathOf(mask) + ", which takes the tap"; }
 				if (!EngineHost.Tap(go)) return Rest(1, 0) + " takes no taps (inactive, or no enabled BoxCollider2D)";
 				Frames(1);
 				return null;
@@ -64,6 +65,7 @@ static class Program {
 			case "swipe" when w.Length >= 4: {
 				var go = Find(Rest(1, 2));
 				if (go == null) return "no active object " + Rest(1, 2);
+				if (Cover(go) is GameObject mask) { EngineHost.Swipe(mask, new Vector2(Num(w[^2]), Num(w[^1]))); Frames(1); return Rest(1, 2) + " is behind " + PathOf(mask) + ", which takes the drag"; }
 				if (!EngineHost.Swipe(go, new Vector2(Num(w[^2]), Num(w[^1])))) return Rest(1, 2) + " takes no drags (inactive, or no enabled BoxCollider2D)";
 				Frames(1);
 				return null;
@@ -90,6 +92,14 @@ static class Program {
 				return null;
 		}
 		return "unknown command (wait S, tap PATH, signal PATH METHOD, swipe PATH DX DY, show, pause, resume, quit)";
+	}
+
+	// a shown mask covers the screen: a tap-taking object out of the scene (shown by its clip's "visible", as in show) in front of go (smaller z) gets go's taps
+	static GameObject Cover(GameObject go) {
+		var so = SceneObjects.Last();
+		IEnumerable<GameObject> Shown(GameObject g) => !g.activeInHierarchy || g.GetComponent<Animator>() is Animator a && !a.GetBool("visible") ? Enumerable.Empty<GameObject>() : Kids(g).SelectMany(Shown).Prepend(g);
+		return EngineHost.Roots().Where(r => !so || r != so.transform.root.gameObject).SelectMany(Shown)
+			.Where(m => m.GetComponent<BoxCollider2D>() is BoxCollider2D b && b.enabled && m.transform.position.z < go.transform.position.z).OrderBy(m => m.transform.position.z).FirstOrDefault();
 	}
 
 	static bool Has(Type t, string method) {
@@ -144,7 +154,7 @@ static class Program {
 			foreach (var l in Lines(w.gameObject, false)) Console.WriteLine("  " + l);
 		}
 		// objects out of the scene (tutorial cat, arrow and mask, the shadow mask) are shown and hidden by their clip's "visible"
-		var others = EngineHost.Roots().Where(r => !so || r != so.transform.root.gameObject).SelectMany(r => Lines(r, true)).ToList();
+		var others = EngineHost.Roots().Where(r => !so || r != so.transform.root.gameObject).SelectMany(r => Lines(r, true)).Concat(EngineHost.Labels().Select(l => "gui \"" + l + "\"")).ToList();
 		if (others.Count > 0) Console.WriteLine("other:");
 		foreach (var l in others) Console.WriteLine("  " + l);
 	}
@@ -156,8 +166,10 @@ static class Program {
 		if (text != "") yield return "text " + PathOf(go) + " \"" + text + "\"";
 		var sr = go.GetComponent<SpriteRenderer>();
 		if (sr != null && sr.sprite && !string.IsNullOrEmpty(sr.sprite.name)) yield return "sprite " + PathOf(go) + " " + sr.sprite.name;
+		// a plain clip (no script of its own) that its owner shows by "visible", e.g. a won star
+		if (go.GetComponent<Animator>() is Animator clip && clip.GetBool("visible") && go.GetComponent<MonoBehaviour>() == null) yield return "shown " + PathOf(go);
 		var box = go.GetComponent<BoxCollider2D>();
-		if (box != null && box.enabled) yield return "button " + PathOf(go);
+		if (box != null && box.enabled) yield return "button " + PathOf(go) + (go.GetComponent<Animator>() is Animator b && b.GetBool("clicked") ? " clicked" : ""); // a toggle shows its state
 		foreach (var k in Kids(go).ToList())
 			foreach (var l in Lines(k, byClip)) yield return l;
 	}

@@ -20,6 +20,7 @@ static class Scenes {
 		typeof(Stage), typeof(StageListScroller), // the pages of WIC_Puzzle and what scrolls them
 		typeof(WindowHint), // WindowGame's hint panel (its windowHint field)
 		typeof(MainCamera), // on the camera
+		typeof(WindowQuestMagicTouch), typeof(WindowQuestExtraTiles), typeof(WindowQuestXRay), // the quest window's boosts panel
 	};
 	const int StagePages = 3; // as many pages as the server stand-in has stages (data/stages.json: two to play, one coming)
 	// parts the author placed that no field points at: (holder, name, component, set-up), one line each
@@ -27,12 +28,16 @@ static class Scenes {
 		(typeof(WindowInitialLogin), "Coins", typeof(CoinsCount), null), // the menu's top bar: coins (its Add opens the shop)
 		(typeof(WindowInitialLogin), "Lives", typeof(LivesCount), null), // and lives
 		(typeof(WindowInitialLogin), "LuckyWheel", typeof(LuckyWheel), c => Wire(c, "ShowLuckyWheel")), // the wheel's button
-		(typeof(WindowInitialLogin), "Develop", typeof(ActiveOnDevelop), null), // shown in developer mode only
+		(typeof(WindowInitialLogin), "Develop", typeof(ActiveOnDevelop), c => c.gameObject.AddComponent<RefreshAllImages>()), // developer mode only: the tile pictures' refresher
+		(typeof(WindowInitialLogin), "Logo", typeof(LocalizedPicture), c => c.gameObject.AddComponent<SpriteRenderer>()), // the title picture of the current language
 		(typeof(WindowStage), "Coins", typeof(CoinsCount), null), // the map's top bar
 		(typeof(WindowStage), "Lives", typeof(LivesCount), null),
-		(typeof(WindowSettings), "Sound", typeof(OptionsController), c => ((OptionsController)c).isSoundController = true), // the toggles
-		(typeof(WindowSettings), "Music", typeof(OptionsController), c => ((OptionsController)c).isMusicController = true),
-		(typeof(WindowSettings), "Notifications", typeof(OptionsController), c => ((OptionsController)c).isNotificationController = true),
+		(typeof(WindowQuest), "MagicTouch", typeof(WindowQuestMagicTouch), null), // the boosts panel: each sells its boost before the level
+		(typeof(WindowQuest), "ExtraTiles", typeof(WindowQuestExtraTiles), null),
+		(typeof(WindowQuest), "XRay", typeof(WindowQuestXRay), null),
+		(typeof(WindowSettings), "Sound", typeof(OptionsController), c => { ((OptionsController)c).isSoundController = true; Wire(c, "checkSound"); }), // the toggles
+		(typeof(WindowSettings), "Music", typeof(OptionsController), c => { ((OptionsController)c).isMusicController = true; Wire(c, "checkMusic"); }),
+		(typeof(WindowSettings), "Notifications", typeof(OptionsController), c => { ((OptionsController)c).isNotificationController = true; Wire(c, "checkNotification"); }),
 		(typeof(WindowSettings), "SocialLogin", typeof(SocialLoginButton), null), // sign in and out
 		(typeof(WindowSettings), "PlayGames", typeof(PlayGamesPanel), null), // the Google Play panel
 	};
@@ -54,6 +59,8 @@ static class Scenes {
 		// the clip events jobs wait for (windows here slide: animatorInOut stays false, so WindowBase's coroutines end their shows)
 		EngineHost.AddAnimationEvent("flip", typeof(GameItem), "SetNextOnPool", 0.25f); // a changing tile takes its next picture halfway through "flip"
 		EngineHost.AddAnimationEvent("visible", typeof(GameItem), "ShowNextItem", 0.1f); // X-ray reveal: a tile's appearing shows the next tile of the chain
+		EngineHost.AddAnimationEvent("selected", typeof(GameItem), "SelectItem", 0.25f, "selected", "rotated"); // a face-down tile turns up, then is selected
+		EngineHost.AddAnimationEvent("destroyed", typeof(GameItem), null, 0); // a paired (or X-rayed) tile is gone (its clip takes its collider at once)
 		EngineHost.AddAnimationEvent("collect", typeof(WindowAdReward), "AfterOpen", 1f); // the gift opens, then its reward can be collected
 		EngineHost.AddAnimationEvent("visible", typeof(TutorialCat), "OnDissapearCat", 0.5f); // the cat's clip sends OnDissapearCat as it goes,
 		EngineHost.AddAnimationEvent("visible", typeof(TutorialCat), "OnDissapearCat", 1f); // and again when gone (step 18 waits for the second)
@@ -119,6 +126,7 @@ static class Scenes {
 		login.panels = new[] { (AutoPanel)Filler.Part(login.gameObject, typeof(AutoPanel), 1) };
 		// WIC_Puzzle: a StageListScroller moves the stage pages, 9 units apart (its page step), WindowStage.stages lists them
 		var map = (WindowStage)Filler.Windows[typeof(WindowStage)];
+		map.AvailableShowReel = true; // back on the map with a free spin waiting, the wheel opens by itself
 		var scroller = (StageListScroller)Filler.Add(Filler.Child(Filler.Body(map), "StageListScroller"), typeof(StageListScroller));
 		for (int i = 0; i < StagePages; i++) {
 			var page = Filler.Child(scroller.gameObject, "Stage" + (i + 1));

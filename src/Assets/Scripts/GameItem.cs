@@ -294,7 +294,7 @@ public class GameItem : ButtonBehaviour
     private void InvokeLose()
     {
         WindowGame window = LastWindowBehavior<WindowGame>.Last();
-        if (window != null)
+        if (window != null && !window.GameCompleated)
         {
             AnalyticsHelper.Event("Game button " + Game.StrLevel, "lose", window.LastIDs());
             window.GameCompleated = true;

@@ -68,6 +68,7 @@ public class SocialNetwork : Singleton<SocialNetwork> {
 			if (user == null) return;
 			user.Read(data);
 			Singleton<SaveManager>.Instance.SetSocial(user.UserID, (user.FirstName + " " + user.LastName).Trim(), user.Ava);
+			if (WindowHelpYourFriends.Last() != null) WindowHelpYourFriends.Last().RequestMails();
 		} catch {
 			Logging.LogWarning("[SocialNetwork] SetUser dropped");
 		}
@@ -149,8 +150,12 @@ public class SocialNetwork : Singleton<SocialNetwork> {
 		}
 	}
 
-	// the game's group page, served by the game's server
+	// the game's group page: the one the settings window links to
 	public void OpenGroup() {
-		Application.OpenURL(SharedConfig.GameRequestsUrl() + "/group");
+		try {
+			LastWindowBehavior<WindowSettings>.Last().SendMessage("LoadWicSocialGroup");
+		} catch {
+			Logging.LogWarning("[SocialNetwork] OpenGroup dropped");
+		}
 	}
 }

@@ -124,7 +124,7 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 	}
 
 	public void GetSocialFriends(string result) {
-		AddSocialFriends(result, true);
+		AddSocialFriends(result, false);
 	}
 
 	public void GetAppFriends(string result) {

@@ -82,7 +82,7 @@ public class WindowHelpYourFriends : LastWindowBehavior<WindowHelpYourFriends>
 			AnalyticsHelper.Event(name, "accept", StrBoxState());
 
 			if(boxState == 1) RequestAcceptRequests();
-			if(boxState == 2) RequestAcceptInbox();
+			else if(boxState == 2) RequestAcceptInbox();
 
 			hideWindow();
 		}

@@ -10,7 +10,7 @@ public class WindowHint : WindowBase
 	{
 		pageBarTexts.AddPage(string.Empty, text, text2, texts, pic1, pic2);
 
-		pageBarTexts.SelectPage(pageBarTexts.Pages());
+		pageBarTexts.SelectPage(pageBarTexts.Pages() - 1);
 		pageAnimator.SetBool("animated", true);
 	}
 	

@@ -42,9 +42,10 @@ public class WindowLose : LastWindowBehavior<WindowLose>
 	[Signal]
 	public override void showWindow()
 	{
+		if (showed) return;
+		SetPuzzle(Singleton<Game>.Instance.CurrLevel);
 		base.showWindow();
 		GameItem.PlayRandomSounds(LoseSounds);
-		SetPuzzle(Singleton<Game>.Instance.CurrLevel);
 		Singleton<SaveManager>.Instance.Save();
 	}
 

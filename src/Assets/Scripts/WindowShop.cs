@@ -127,6 +127,7 @@ public class WindowShop : LastWindowBehavior<WindowShop>
             
             DefaultAdRewards();
             DefaultBaseReelRewards();
+            DefaultFirstBaseReelRewards();
             DefaultPaidReelRewards();
             
             // SocialNetwork.OnPurchase
@@ -283,6 +284,7 @@ public class WindowShop : LastWindowBehavior<WindowShop>
             
             lives_restore_min   = (int)                 data.GetValueL("lives_restore_min", lives_restore_min);
             lives_restore_sec   = (int)                 data.GetValueL("lives_restore_sec", lives_restore_sec);
+            LIVES_RESTORE_TIME  = new TimeSpan(0, lives_restore_min, lives_restore_sec);
             
             ads_admob           = data.GetValueB("ads_admob", ads_admob);
             admob_after_stage   = (int)                 data.GetValueL("admob_after_stage", admob_after_stage);
@@ -387,7 +389,7 @@ public class WindowShop : LastWindowBehavior<WindowShop>
                 if(null == item) continue;
                 
                 ShopItemData itemData = null;
-                if (i < shopItems.Count && null == itemData)
+                while (i < shopItems.Count && null == itemData)
                 {
                     itemData = shopItems[i];
                     if (!itemData.onShop) itemData = null;

@@ -9,9 +9,9 @@ public class WindowWhatchVideo : LastWindowBehavior<WindowWhatchVideo>
 		return Singleton<SaveManager>.Instance.NeedShowTV > 0;
 	}
 
-	// shown by itself once a session, when no popup, tutorial or loading is in the way
+	// shown by itself once a session, past the login screen, when no popup, tutorial or loading is in the way
 	public static void TryAutoShow() {
-		if (!autoShowed && Last() != null && CheckStatus() && WindowHelpYourFriends.AutoShowAvailable()) {
+		if (!autoShowed && Singleton<Game>.Instance.InitialLogined && Last() != null && CheckStatus() && WindowHelpYourFriends.AutoShowAvailable()) {
 			autoShowed = true;
 			Last().showWindow();
 		}

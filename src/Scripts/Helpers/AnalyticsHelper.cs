@@ -3,16 +3,16 @@ public static class AnalyticsHelper
 {
 	public static void Event(string category, string action, string label = "", int value = 0)
 	{
-		Logging.Log("[AnalyticsHelper] Event " + category + " | " + action + " | " + label + " | " + value);
+		UnityEngine.Debug.Log("[AnalyticsHelper] Event " + category + " | " + action + " | " + label + " | " + value);
 	}
 	
 	public static void Screen(string screenName)
 	{
-		Logging.Log("[AnalyticsHelper] Screen " + screenName);
+		UnityEngine.Debug.Log("[AnalyticsHelper] Screen " + screenName);
 	}
 	
 	public static void Transaction(string transactionId, double price, string currency, string name, string sku)
 	{
-		Logging.Log("[AnalyticsHelper] Transaction " + transactionId + " | " + price + " " + currency + " | " + name + " | " + sku);
+		UnityEngine.Debug.Log("[AnalyticsHelper] Transaction " + transactionId + " | " + price + " " + currency + " | " + name + " | " + sku);
 	}
 }

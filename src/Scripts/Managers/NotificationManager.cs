@@ -32,6 +32,7 @@ public class NotificationManager : Singleton<NotificationManager> {
 
 	void SetNotifications() {
 		ClearNotifications();
+		if (!Singleton<SaveManager>.Instance.Notifications) return;
 
         int sec = 0;
 

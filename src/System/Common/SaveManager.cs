@@ -130,11 +130,11 @@ public class SaveManager : Singleton<SaveManager> {
 			data.id = SocialPref() + socialId;
 			data.socialname = name;
 			data.socialava = ava;
+			Save();
+			if (onChangeSaveAction != null) onChangeSaveAction(false);
 			if (!data.loginBonus && LastWindowBehavior<WindowAdReward>.Last() != null) {
 				LastWindowBehavior<WindowAdReward>.Last().GetReward(WindowAdReward.ITEM.COINS, WindowShop.LOGIN_BONUS, true, false);
 			}
-			Save();
-			if (onChangeSaveAction != null) onChangeSaveAction(false);
 		} catch {
 			Logging.LogWarning("[SaveManager] SetSocial dropped");
 		}

@@ -51,11 +51,11 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 		if (pending.Count > 0 && GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED) ActionPendingGameRequestsDetected?.Invoke(new List<GPGameRequest>(pending));
 	}
 
-	public void UnlockAchievementById(string achievementId) { Keep(Achievements, "unlock " + achievementId); }
+	public void UnlockAchievementById(string achievementId) { if (!Achievements.Contains("unlock " + achievementId)) Keep(Achievements, "unlock " + achievementId); }
 
 	public void IncrementAchievementById(string achievementId, int numsteps) { Keep(Achievements, "increment " + achievementId + " by " + numsteps); }
 
-	public void ShowAchievementsUI() { Debug.Log("[GooglePlay] achievements:\n" + string.Join("\n", Achievements)); }
+	public void ShowAchievementsUI() { Console.WriteLine("[GooglePlay] achievements: " + string.Join(", ", Achievements)); }
 
 	public void SendGiftRequest(GPGameRequestType type, int requestLifetimeDays, Texture2D icon, string description, string playload) {
 		Keep(GiftRequests, type + " '" + description + "' payload " + playload + ", " + requestLifetimeDays + " days");
@@ -63,7 +63,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 	}
 
 	public void ShowRequestsAccepDialog() {
-		Debug.Log("[GooglePlay] requests inbox: " + pending.Count + " accepted");
+		Console.WriteLine("[GooglePlay] requests inbox: " + pending.Count + " accepted");
 		if (pending.Count == 0) return;
 		List<GPGameRequest> accepted = new List<GPGameRequest>(pending);
 		pending.Clear();
@@ -72,7 +72,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 
 	static void Keep(List<string> list, string entry) {
 		list.Add(entry);
-		Debug.Log("[GooglePlay] " + entry);
+		Console.WriteLine("[GooglePlay] " + entry);
 	}
 }
 

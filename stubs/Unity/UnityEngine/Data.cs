@@ -155,8 +155,9 @@ namespace UnityEngine {
 		public static implicit operator GUIStyle(string str) => new GUIStyle();
 	}
 	public static class GUI {
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		internal static readonly List<string> labels = new List<string>();
+		public static void Label(Rect position, string text) => labels.Add(text);
+		public static void Label(Rect position, string text, GUIStyle style) => labels.Add(text);
 	}
 
 	public static class Input {

@@ -22,8 +22,9 @@ namespace UnityEngine {
 			Engine.prefabs[path] = prefab;
 		}
 		public static void RegisterScene(string name, Action build) => Engine.scenes[name] = build;
-		public static void AddAnimationEvent(string parameter, Type component, string message, float delay) =>
-			Engine.animRows.Add((parameter, component, message, delay));
+		// a row fires only while the bools `whileTrue` are true; a row without a message stands for a clip that switches its object off
+		public static void AddAnimationEvent(string parameter, Type component, string message, float delay, params string[] whileTrue) =>
+			Engine.animRows.Add((parameter, component, message, delay, whileTrue));
 
 		public static void Frame(float deltaTime) => Engine.Frame(deltaTime);
 
@@ -45,6 +46,8 @@ namespace UnityEngine {
 		}
 		static bool Tappable(GameObject go) => go && go.activeInHierarchy && go.comps.Any(c => c is BoxCollider2D b && b && b.enabled);
 
+		// the texts GUI.Label drew in the last frame's OnGUI calls
+		public static IEnumerable<string> Labels() => GUI.labels.ToList();
 		public static IEnumerable<GameObject> Roots() => Engine.objects.Where(o => o && !o.asset && o.transform.parent == null).ToList();
 		public static void SendToAll(string message, object arg) {
 			foreach (var mb in Engine.Behaviours()) Engine.Call(mb, message, arg, true);
@@ -55,7 +58,7 @@ namespace UnityEngine {
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-		internal static readonly List<(string param, Type type, string message, float delay)> animRows = new List<(string, Type, string, float)>();
+		internal static readonly List<(string param, Type type, string message, float delay, string[] when)> animRows = new List<(string, Type, string, float, string[])>();
 		internal static readonly List<(Object obj, double at)> destroys = new List<(Object, double)>();
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		internal static readonly List<Pending> invokes = new List<Pending>();
@@ -286,6 +289,9 @@ namespace UnityEngine {
 			}
 			foreach (var mb in Behaviours())
 				if (mb.on && mb.started) Call(mb, "Update");
+			GUI.labels.Clear();
+			foreach (var mb in Behaviours())
+				if (mb.on && mb.started) Call(mb, "OnGUI");
 			var stepped = new HashSet<Coroutine>();
 			for (bool any = true; any;) {
 				any = false;
@@ -299,7 +305,7 @@ namespace UnityEngine {
 			}
 			foreach (var e in animEvents.Where(e => time + Eps >= e.at).ToList()) {
 				animEvents.Remove(e);
-				if (e.target && e.target.activeInHierarchy) e.target.SendMessage(e.name);
+				if (e.target && e.target.activeInHierarchy) { if (e.name == null) e.target.SetActive(false); else e.target.SendMessage(e.name); }
 			}
 			for (var due = Due(); due.Count > 0; due = Due())
 				foreach (var d in due) { destroys.Remove(d); DestroyNow(d.obj); }
@@ -333,7 +339,7 @@ namespace UnityEngine {
 			var go = animator.gameObject;
 			if (go == null || !animator.enabled || !go.activeInHierarchy) return;
 			foreach (var row in animRows)
-				if (row.param == parameter && go.comps.Any(c => c && row.type.IsInstanceOfType(c)))
+				if (row.param == parameter && row.when.All(animator.GetBool) && go.comps.Any(c => c && row.type.IsInstanceOfType(c)))
 					animEvents.Add(new Pending { target = go, name = row.message, at = time + row.delay });
 		}
 	}

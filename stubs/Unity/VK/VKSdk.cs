@@ -10,7 +10,13 @@ public static class VKSdk {
 	public static bool IsLoggedIn { get; private set; }
 	public static readonly List<string> Invites = new List<string>(), Messages = new List<string>(), Shares = new List<string>();
 
-	static JsonNode Data() { return JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "VK", "friends.json"))); }
+	// photos in friends.json are relative to the VK folder (served as file:// URLs)
+	static JsonNode Data() {
+		string dir = Path.Combine(AppContext.BaseDirectory, "VK") + Path.DirectorySeparatorChar;
+		JsonNode d = JsonNode.Parse(File.ReadAllText(dir + "friends.json"));
+		foreach (JsonNode p in d["friends"].AsArray().Append(d["user"])) p["photo"] = new Uri(new Uri(dir), (string)p["photo"]).AbsoluteUri;
+		return d;
+	}
 
 	public static void Login(Action<bool> callback) {
 		IsLoggedIn = true;

@@ -33,7 +33,7 @@ public class WindowQuestExtraTiles : WindowBuyBoost
 	}
 	
 	public override int priceCoins() {
-		return WindowShop.PRICE_EXTRA_TILES;
+		return WindowShop.QUEST_PRICE_EXTRA_TILES;
 	}
 	
 	public override void buyItemRelize() {
@@ -43,7 +43,7 @@ public class WindowQuestExtraTiles : WindowBuyBoost
 	
 	[Signal]
 	void Buy() {
-		buy();
+		base.buy();
 	}
 	
 	[Signal]

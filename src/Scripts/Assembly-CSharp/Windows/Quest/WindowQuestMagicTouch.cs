@@ -32,7 +32,7 @@ public class WindowQuestMagicTouch : WindowBuyBoost
 	}
 	
 	public override int priceCoins() {
-		return WindowShop.PRICE_MAGIC_TOUCH;
+		return WindowShop.QUEST_PRICE_MAGIC_TOUCH;
 	}
 	
 	public override void buyItemRelize() {
@@ -42,7 +42,7 @@ public class WindowQuestMagicTouch : WindowBuyBoost
 	
 	[Signal]
 	void Buy() {
-		buy();
+		base.buy();
 	}
 	
 	[Signal]

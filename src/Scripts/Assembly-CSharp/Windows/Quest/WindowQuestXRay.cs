@@ -33,7 +33,7 @@ public class WindowQuestXRay : WindowBuyBoost
 	}
 	
 	public override int priceCoins() {
-		return WindowShop.PRICE_XRAY;
+		return WindowShop.QUEST_PRICE_XRAY;
 	}
 	
 	public override void buyItemRelize() {
@@ -43,7 +43,7 @@ public class WindowQuestXRay : WindowBuyBoost
 	
 	[Signal]
 	void Buy() {
-		buy();
+		base.buy();
 	}
 	
 	[Signal]

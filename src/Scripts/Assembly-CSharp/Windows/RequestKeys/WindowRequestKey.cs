@@ -8,9 +8,10 @@ using System.Collections.Generic;
 
 public class WindowRequestKey : LastWindowBehavior<WindowRequestKey>
 {
+	int keys = 3;
 	int Keys {
 		get {
-			return 3;
+			return keys;
 		}
 	}
 	
@@ -28,6 +29,7 @@ public class WindowRequestKey : LastWindowBehavior<WindowRequestKey>
 	
 	public void SetPuzzle(string id, int _keys) {
 		ID = id;
+		keys = _keys;
 		showWindow();
 	}
 	
@@ -86,6 +88,7 @@ public class WindowRequestKey : LastWindowBehavior<WindowRequestKey>
 	void ApplyKeys() {
 		AnalyticsHelper.Event(name, ID, "apply keys");
 		OpenFirstClosed();
+		WindowHelpYourFriends.RequestAcceptKeys();
 		hideWindow();
 	}
 	

@@ -25,6 +25,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
 
     private LevelData _level;
     private List<GameItemData> levelItems;
+    private int lastPairPoints;
 
 	private bool gameCompleated;
 
@@ -503,6 +504,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
     {
         if (this.gameCompleated) return;
         Game.Instance.CurrLevel.addPair(points);
+        this.lastPairPoints = points;
 
         if (magic)
         {
@@ -921,8 +923,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
 		if (stone2 == null) {
 		    stone2 = this.RestoreLastHided();
         }
-        int dummy = 0;
-        int points = GameItem.compareObjects(stone1, stone2, null, ref dummy);
+        int points = this.lastPairPoints;
 
         Game.Instance.CurrLevel.removePair(points);
         Game.Instance.CurrLevel.MovesCount--;
