@@ -29,14 +29,23 @@ public class LevelTests {
 
 	[Fact]
 	public void PlaysALevelToItsEnd() {
-		// a tile selected when the level restarts is not carried into the new one; then every two tiles in turn, until the level ends
-		List<string> c = Play(1, 2, "tap " + Tile(0), "signal WIC_MainGame restartGame", "wait 7", "tap " + Tile(0));
-		for (int i = 0; i < 16; i++)
-			for (int j = i + 1; j < 16; j++) c.AddRange(new[] { "tap " + Tile(i), "tap " + Tile(j) });
-		string[] shows = Profile(1, "").Run(c.Concat(new[] { "wait 2", "show" }).ToArray()).Split("scene: ");
-		Assert.Contains("score \"0/12\"", shows[^2]);
-		Assert.NotEqual("", Shown(shows[^2], 0, "tailName"));
-		Assert.Single(Regex.Matches(shows[^1].Split('\n')[1], "WindowWin|WindowLose")); // the end opens one window, once
+		// a tile selected when the level restarts is not carried into the new one
+		string restarted = Profile(1, "").Run(Play(1, 2, "tap " + Tile(0), "signal WIC_MainGame restartGame", "wait 7", "tap " + Tile(0)).ToArray());
+		Assert.Contains("score \"0/12\"", restarted);
+		Assert.NotEqual("", Shown(restarted, 0, "tailName"));
+		// 1-12 (10 pairs of its 20 tiles in 14 moves): five misses on two tiles that share nothing, magic pairs of the rest (the four
+		// tiles that come in among them), a scoring pair kept to the last; that 14th move leaves no pair: the level is lost, once
+		var board = WinLoseTests.Board(Profile(11, "").Run(Play(1, 12).ToArray()));
+		var pairs = (from a in board.Keys from b in board.Keys where a < b select (a, b)).ToList();
+		var last = pairs.First(p => WinLoseTests.Score(board[p.a], board[p.b]) > 0);
+		var keep = pairs.First(p => WinLoseTests.Score(board[p.a], board[p.b]) == 0 && new[] { p.a, p.b }.Intersect(new[] { last.a, last.b }).Count() == 0);
+		var rest = board.Keys.Except(new[] { last.a, last.b, keep.a, keep.b }).Concat(new[] { 16, 17, 18, 19 }).ToList();
+		PlayerRun run = Profile(11, ",\"magicTouch\":8");
+		string output = run.Run(Play(1, 12, Enumerable.Repeat(new[] { "tap " + Tile(keep.a), "tap " + Tile(keep.b), "wait 1" }, 5).SelectMany(t => t)
+			.Concat(Enumerable.Range(0, 8).SelectMany(i => MagicPair(rest[2 * i], rest[2 * i + 1]))).Concat(new[] { "tap " + Tile(last.a), "tap " + Tile(last.b), "wait 3" }).ToArray()).ToArray());
+		Assert.Contains("windows: WindowLose", output);
+		Assert.Contains("WindowLose/contents/score \"14/14\"", output);
+		Assert.Equal(1, (int)WinLoseTests.Profile(run)["loses"]["1_12"]);
 	}
 
 	[Fact]

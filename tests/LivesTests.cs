@@ -5,17 +5,20 @@ using System.Linq;
 using Xunit;
 
 public class LivesTests {
+	static readonly string[] Shop = { "wait 5", "signal WIC_MainMenu AsGuest", "signal WIC_MainMenu/contents/Coins Add", "wait 1", "signal WindowShop hideWindow", "wait 1" };
+
 	[Fact]
 	public void SpentLivesOpenNoLivesAndOneComesBackAfterTheRestoreTime() {
 		var run = new PlayerRun();
+		// the player opens the shop and closes it (the game takes the server's shop settings, data/shop.json: 20 minutes a life);
 		// the first start and four restarts spend the five lives; the fifth restart finds none
-		string output = run.Run(WinLoseTests.Level1.Concat(Enumerable.Repeat(new[] { "signal WIC_MainGame restartGame", "wait 4" }, 5).SelectMany(c => c)).Append("show").ToArray());
+		string output = run.Run(Shop.Concat(WinLoseTests.Level1).Concat(Enumerable.Repeat(new[] { "signal WIC_MainGame restartGame", "wait 4" }, 5).SelectMany(c => c)).Append("show").ToArray());
 		Assert.Contains("windows: WindowNoLives", output);
-		Assert.Matches("timeToLifeTimer \"(30:00|29:5\\d)\"", output);
+		Assert.Matches("timeToLifeTimer \"(20:00|19:5\\d)\"", output);
 		Assert.Equal(0, (int)WinLoseTests.Profile(run)["lives"]);
-		// half an hour later (the restore time the server's shop settings send)
-		WinLoseTests.Profile(run, s => s["lastUsedLive"] = (long)s["lastUsedLive"] - TimeSpan.FromMinutes(30).Ticks);
-		output = run.Run("wait 5", "show");
+		// 20 minutes later, the shop opened again
+		WinLoseTests.Profile(run, s => s["lastUsedLive"] = (long)s["lastUsedLive"] - TimeSpan.FromMinutes(20).Ticks);
+		output = run.Run(Shop.Append("show").ToArray());
 		Assert.Contains("text WIC/scenes/WIC_MainMenu/contents/Lives/lifes \"1\"", output);
 	}
 

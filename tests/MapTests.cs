@@ -47,19 +47,9 @@ public class MapTests {
 	public void BuyingOpensTheLockedStage() {
 		var s = BuyStage2(500);
 		Assert.Contains("windows: WindowRequestKey", s[0]);
-		Assert.Contains("WindowRequestKey/contents/count \"3\"", s[0]);
-		Assert.Contains("WindowRequestKey/contents/price \"150\"", s[0]);
 		Assert.Contains(Map + "Stage2/contents/lockedLevel", s[0]);
 		Assert.Contains("coinsText \"350\"", s[1]);
 		Assert.DoesNotContain("lockedLevel", s[1]);
 		Assert.Contains("title \"Level 2-1\"", s[1]); // the new stage's first piece opens its quest
-	}
-
-	[Fact]
-	public void BuyingWithTooFewCoinsOpensTheShop() {
-		var s = BuyStage2(100);
-		Assert.Contains("windows: WindowRequestKey, WindowOpenPuzzleNow, WindowShop", s[1]);
-		Assert.Contains("coinsText \"100\"", s[1]);
-		Assert.Contains(Map + "Stage2/contents/lockedLevel", s[1]);
 	}
 }

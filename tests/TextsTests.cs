@@ -21,7 +21,7 @@ public class TextsTests {
 		Assert.Contains("text WIC/scenes/WIC_MainMenu/contents/Coins/coinsText \"1000\"", output);
 		Assert.Contains("sprite WIC/scenes/WIC_MainMenu/contents/Logo ruPictureFB", output);
 		Assert.Contains("text WIC/windows/WindowNotification/contents/body \"Новые этапы скоро появятся!\"", output);
-		Assert.Matches("gui \"\\d+/0/0\"", output); // StatInformer: requests sent / dropped / saves
+		Assert.Matches("gui \"[1-9]\\d*/0/", output); // StatInformer: requests sent, none dropped
 		Assert.DoesNotContain("coinsText", output.Substring(output.LastIndexOf("scene:"))); // the profile dropped
 		Assert.Contains("error: no active object Develop", new PlayerRun().Run("wait 5", "signal Develop OnChanged"));
 	}

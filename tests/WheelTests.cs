@@ -2,29 +2,31 @@ using Xunit;
 
 public class WheelTests {
 	const string Wheel = "WIC/windows/WindowLuckyWheel/contents/";
+	// the player opens the shop from the menu and closes it: the game takes the server's shop settings (data/shop.json)
+	const string Shop = "signal WIC_MainMenu/contents/Coins Add", Back = "signal WindowShop hideWindow";
 
 	[Fact]
 	public void BackOnTheMapTheFreeSpinOpensByItselfAndGrantsItsSector() {
-		string output = new PlayerRun().Run("wait 5", "signal WIC_MainMenu AsGuest", "wait 1", "signal WIC_MainMenu openPuzzle", "wait 3",
+		string output = new PlayerRun().Run("wait 5", "signal WIC_MainMenu AsGuest", "wait 1", Shop, "wait 1", Back, "signal WIC_MainMenu openPuzzle", "wait 3",
 			"signal WindowRules hideWindow", "wait 1", "tap WIC_Puzzle/contents/StageListScroller/Stage1/contents/puzzles1", "wait 1",
 			"signal WindowQuest hideWindow", "wait 1", "pause", "resume", "wait 1", "show",
 			"signal WindowLuckyWheel Spin", "wait 6", "signal WindowLuckyWheel Spin", "wait 1", "show");
 		Assert.Contains("windows: WindowLuckyWheel", output);
-		// the first-spin table: eight sectors, the fifth (two lives) always wins
+		// the server's first-spin table: eight sectors, the fifth (three lives) always wins
 		Assert.Contains(Wheel + "sectors1/text \"1\"", output);
-		Assert.Contains(Wheel + "sectors5/text \"2\"", output);
-		Assert.Contains(Wheel + "sectors7/text \"10\"", output);
-		Assert.Contains("WIC_Puzzle/contents/Lives/lifes \"7\"", output);
+		Assert.Contains(Wheel + "sectors5/text \"3\"", output);
+		Assert.Contains(Wheel + "sectors7/text \"20\"", output);
+		Assert.Contains("WIC_Puzzle/contents/Lives/lifes \"8\"", output);
 	}
 
 	[Fact]
 	public void APaidSpinCostsItsCoinsAndOpensTheShopWhenShort() {
-		string output = new PlayerRun().Run("wait 5", "signal WIC_MainMenu AsGuest", "wait 1", "tap LuckyWheel", "wait 1",
+		string output = new PlayerRun().Run("wait 5", "signal WIC_MainMenu AsGuest", "wait 1", Shop, "wait 1", Back, "tap LuckyWheel", "wait 1",
 			"signal WindowLuckyWheel Spin", "wait 6", "signal WindowLuckyWheel Spin", "wait 1", // the free spin
 			"tap LuckyWheel", "wait 1", "signal WindowLuckyWheel Spin", "wait 1", "show", // no coins
 			"signal WindowShop hideWindow", "signal WIC_MainMenu GetCoins", "signal WindowLuckyWheel Spin", "wait 1", "show");
-		Assert.Contains(Wheel + "spinPrice \"75\"", output);
+		Assert.Contains(Wheel + "spinPrice \"90\"", output); // the server's price
 		Assert.Contains("windows: WindowLuckyWheel, WindowShop", output);
-		Assert.Contains("contents/Coins/coinsText \"925\"", output);
+		Assert.Contains("contents/Coins/coinsText \"910\"", output);
 	}
 }

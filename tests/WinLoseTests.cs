@@ -28,11 +28,11 @@ public class WinLoseTests {
 	}
 
 	// the board of the last show (index -> picture), and what two pictures score as a pair (data/tiles.json)
-	static Dictionary<int, string> Board(string output) =>
+	internal static Dictionary<int, string> Board(string output) =>
 		Regex.Matches(output.Substring(output.LastIndexOf("scene:")), @"gameButton\(Clone\)\[(\d+)\]/iconRenderer (\S+)").ToDictionary(m => int.Parse(m.Groups[1].Value), m => m.Groups[2].Value);
 	static readonly Dictionary<string, JsonNode> Tiles = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "tiles.json")))
 		.AsObject().ToDictionary(t => (string)t.Value["image"], t => t.Value);
-	static int Score(string a, string b) {
+	internal static int Score(string a, string b) {
 		int s = 0;
 		for (int i = 1; i < Tiles[a]["en"].AsArray().Count; i++)
 			for (int j = 1; j < Tiles[b]["en"].AsArray().Count; j++)

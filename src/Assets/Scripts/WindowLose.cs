@@ -42,7 +42,6 @@ public class WindowLose : LastWindowBehavior<WindowLose>
 	[Signal]
 	public override void showWindow()
 	{
-		if (showed) return;
 		SetPuzzle(Singleton<Game>.Instance.CurrLevel);
 		base.showWindow();
 		GameItem.PlayRandomSounds(LoseSounds);

@@ -96,7 +96,7 @@ public class AdMobHelper : Singleton<AdMobHelper>
 	            return;
 	        }
 
-	        if (interstitialTryShowsCounter % System.Math.Max(1, WindowShop.ADMOB_SHOW_COUNTER) == 0)
+	        if (interstitialTryShowsCounter % WindowShop.ADMOB_SHOW_COUNTER == 0)
 	        {
 	            List<string> indexes = new List<string>();
 	            //add the keyword of provider to the list of candidate to display

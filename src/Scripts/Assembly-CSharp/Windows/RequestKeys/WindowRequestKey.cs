@@ -8,10 +8,9 @@ using System.Collections.Generic;
 
 public class WindowRequestKey : LastWindowBehavior<WindowRequestKey>
 {
-	int keys = 3;
 	int Keys {
 		get {
-			return keys;
+			return 3;
 		}
 	}
 	
@@ -29,7 +28,6 @@ public class WindowRequestKey : LastWindowBehavior<WindowRequestKey>
 	
 	public void SetPuzzle(string id, int _keys) {
 		ID = id;
-		keys = _keys;
 		showWindow();
 	}
 	
