@@ -9,7 +9,7 @@ public class LevelTests {
 	internal static PlayerRun Profile(int won, string fields) {
 		PlayerRun run = new PlayerRun();
 		EngineHost.DataPath = run.DataDir;
-		string stars = string.Join(",", Enumerable.Range(0, won).Select(i => "\"" + (i / 12 + 1) + "_" + (i % 12 + 1) + "\":1"));
+		string stars = string.Join(",", Enumerable.Range(0, won).Select(i => "\"" + (i / 20 + 1) + "_" + (i % 20 + 1) + "\":1"));
 		PlayerPrefs.SetString("save", "{\"tutorialStep\":42,\"opened\":{\"2\":true},\"stars\":{" + stars + "}" + fields + "}");
 		return run;
 	}
@@ -41,25 +41,25 @@ public class LevelTests {
 
 	[Fact]
 	public void QuestTypesFollowTheirRules() {
-		PlayerRun run = Profile(24, ",\"magicTouch\":9");
-		// CHANGING (2_4, cells 5 and 10): a pair elsewhere changes the tile of cell 5
-		string changing = run.Run(Play(2, 4).Concat(MagicPair(0, 1)).Append("show").ToArray());
+		PlayerRun run = Profile(17, ",\"magicTouch\":9"), stage2 = Profile(37, ",\"magicTouch\":9");
+		// CHANGING (1_16, cells 5 and 10): a pair elsewhere changes the tile of cell 5
+		string changing = run.Run(Play(1, 16).Concat(MagicPair(0, 1)).Append("show").ToArray());
 		string[] shows = changing.Split("scene: ");
 		Assert.Contains("Pairs: 1/6", shows[^1]);
 		Assert.NotEqual(Shown(shows[^2], 5, "iconRenderer"), Shown(shows[^1], 5, "iconRenderer"));
-		// STONY (2_12, cells 6 and 9): the first pair breaks the stone, the tile stays; the second takes it
-		shows = run.Run(Play(2, 12, MagicPair(6, 0)).Concat(MagicPair(6, 1)).Append("show").ToArray()).Split("scene: ");
+		// STONY (2_18, cells 6 and 9): the first pair breaks the stone, the tile stays; the second takes it
+		shows = stage2.Run(Play(2, 18, MagicPair(6, 0)).Concat(MagicPair(6, 1)).Append("show").ToArray()).Split("scene: ");
 		Assert.Contains("Pairs: 1/6", shows[^2]);
 		Assert.NotEqual("", Shown(shows[^2], 6, "iconRenderer"));
 		Assert.Contains("Pairs: 2/6", shows[^1]);
 		Assert.Equal("", Shown(shows[^1], 6, "iconRenderer"));
-		// BLOCKED (2_9, cell 0 chained to cells 1 and 4): no zoom until both neighbours are paired
+		// BLOCKED (2_1, cell 0 chained to cells 1 and 4): no zoom until both neighbours are paired
 		string zoom = "signal " + Tile(0) + " CheckZoom";
-		shows = run.Run(Play(2, 9, zoom).Concat(MagicPair(1, 4)).Append(zoom).Append("show").ToArray()).Split("scene: ");
+		shows = stage2.Run(Play(2, 1, zoom).Concat(MagicPair(1, 4)).Append(zoom).Append("show").ToArray()).Split("scene: ");
 		Assert.Equal("", Shown(shows[^2], 0, "tailName"));
 		Assert.NotEqual("", Shown(shows[^1], 0, "tailName"));
-		// FLIPPED (2_6): a face-down tile is selected by its turning clip
-		string flipped = run.Run(Play(2, 6, "tap " + Tile(0), "wait 0.5", "tap " + Tile(1), "wait 0.5").ToArray());
+		// FLIPPED (1_18): a face-down tile is selected by its turning clip
+		string flipped = run.Run(Play(1, 18, "tap " + Tile(0), "wait 0.5", "tap " + Tile(1), "wait 0.5").ToArray());
 		Assert.Contains("score \"1/14\"", flipped);
 	}
 

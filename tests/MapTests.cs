@@ -39,7 +39,7 @@ public class MapTests {
 	}
 
 	// stage 1 done, stage 2 (3 keys) tapped and bought with coins
-	static string[] BuyStage2(int coins) => Shows(WithProfile("\"coins\":" + coins + ",\"stars\":{" + string.Join(",", Enumerable.Range(1, 12).Select(i => "\"1_" + i + "\":1")) + "}")
+	static string[] BuyStage2(int coins) => Shows(WithProfile("\"coins\":" + coins + ",\"stars\":{" + string.Join(",", Enumerable.Range(1, 20).Select(i => "\"1_" + i + "\":1")) + "}")
 		.Run("wait 5", "signal WIC_MainMenu AsGuest", "signal WIC_MainMenu openPuzzle", "wait 3", "signal " + Map + "Stage2 Unlock", "wait 1", "show",
 			"signal WindowRequestKey BuyKeys", "wait 1", "signal WindowOpenPuzzleNow Buy", "wait 1", "tap " + Map + "Stage2/contents/puzzles1", "wait 1", "show"));
 

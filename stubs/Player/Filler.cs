@@ -13,7 +13,7 @@ static class Filler {
 
 	// lists that hold more than one element ("Type.field" -> count), one line each
 	static readonly Dictionary<string, int> Counts = new Dictionary<string, int> {
-		["Stage.puzzles"] = 12, // a stage page holds 12 puzzle pieces
+		["Stage.puzzles"] = 20, // a stage page holds 20 puzzle pieces, as PlayGamesHelper's maxLevel counts them
 		["PuzzleBehaviour.stars"] = 3, // three stars per puzzle piece
 		["WindowQuest.stars"] = 3, // the quest's three stars
 		["WindowWin.stars"] = 3, // the won level's three stars
