@@ -38,7 +38,6 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 	public static Action<GooglePlayGiftRequestResult> ActionSendGiftResultReceived;
 	public static Action<List<GPGameRequest>> ActionGameRequestsAccepted, ActionPendingGameRequestsDetected;
 	public static readonly List<string> Achievements = new List<string>();
-	public static readonly List<string> GiftRequests = new List<string>();
 	static readonly List<GPGameRequest> pending = new List<GPGameRequest>();
 
 	// Test-only: a friend's gift request waits in the inbox.
@@ -58,7 +57,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 	public void ShowAchievementsUI() { Console.WriteLine("[GooglePlay] achievements: " + string.Join(", ", Achievements)); }
 
 	public void SendGiftRequest(GPGameRequestType type, int requestLifetimeDays, Texture2D icon, string description, string playload) {
-		Keep(GiftRequests, type + " '" + description + "' payload " + playload + ", " + requestLifetimeDays + " days");
+		Console.WriteLine("[GooglePlay] " + type + " '" + description + "' payload " + playload + ", " + requestLifetimeDays + " days");
 		ActionSendGiftResultReceived?.Invoke(new GooglePlayGiftRequestResult());
 	}
 

@@ -1,15 +1,13 @@
-// Stand-in for TextFx's EffectManager: holds its text; an animation plays for half a second of game time after its delay.
+// Stand-in for TextFx's EffectManager: an animation plays for half a second of game time after its delay.
 using UnityEngine;
 
 public class EffectManager : MonoBehaviour {
 	const float Duration = 0.5f;
 	float playingUntil = -1f;
 
-	public string Text { get; private set; }
-
 	public bool Playing { get { return Time.time < playingUntil; } }
 
-	public void SetText(string new_text) { Text = new_text; }
+	public void SetText(string new_text) { }
 
 	public void PlayAnimation(float delay = 0f) { playingUntil = Time.time + delay + Duration; }
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, Android = 11 }
 
 	public enum SystemLanguage {
 		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish,
@@ -22,6 +22,5 @@ namespace UnityEngine {
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
 		public static void ExternalCall(string functionName, params object[] args) =>
 			Console.WriteLine("ExternalCall: " + functionName + "(" + string.Join(", ", args.Select(a => a?.ToString())) + ")");
-		public static void Quit() => Console.WriteLine("Quit");
 	}
 }

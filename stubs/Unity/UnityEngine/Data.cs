@@ -7,8 +7,8 @@ using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextureFormat { ARGB32 = 5 }
+	public enum TextAnchor { UpperLeft, UpperCenter, LowerLeft, LowerCenter, LowerRight }
 
 	public class Texture : Object {
 		internal int w, h;
@@ -65,36 +65,30 @@ namespace UnityEngine {
 	public sealed class Sprite : Object {
 		Sprite() { }
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) {
 			if (texture == null) throw new ArgumentNullException(nameof(texture));
-			return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+			return new Sprite { texture = texture, pixelsPerUnit = pixelsPerUnit };
 		}
 	}
 
 	public sealed class AudioClip : Object {
 		AudioClip() { }
-		public float length { get; private set; }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0 };
+			new AudioClip { name = name };
 	}
 
 	public sealed class AudioSource : Behaviour {
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public float volume { get; set; } = 1;
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = clip != null;
-		public void Stop() => isPlaying = false;
+		public void Play() { }
+		public void Stop() { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 	}
 
 	public sealed class TextMesh : Component {
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
 	}
 
 	public sealed class Animator : Behaviour {
@@ -103,22 +97,15 @@ namespace UnityEngine {
 		public float speed { get; set; } = 1;
 		T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T t ? t : default;
 		public bool GetBool(string name) => Get<bool>(name);
-		public int GetInteger(string name) => Get<int>(name);
 		public float GetFloat(string name) => Get<float>(name);
 		public void SetBool(string name, bool value) { values[name] = value; Engine.AnimatorSet(this, name); }
 		public void SetInteger(string name, int value) { values[name] = value; Engine.AnimatorSet(this, name); }
-		public void SetFloat(string name, float value) => values[name] = value;
-		public void SetTrigger(string name) { values[name] = true; Engine.AnimatorSet(this, name); }
-		public void ResetTrigger(string name) => values[name] = false;
 		public void Play(string stateName) => Play(stateName, -1, 0);
 		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; Engine.AnimatorSet(this, stateName); }
 	}
 
 	public sealed class Animation : Behaviour {
-		public bool isPlaying { get; private set; }
-		public bool Play() => isPlaying = true;
-		public bool Play(string animation) => isPlaying = true;
-		public void Stop() => isPlaying = false;
+		public bool Play() => true;
 	}
 
 	public sealed class Camera : Behaviour {
@@ -134,9 +121,6 @@ namespace UnityEngine {
 	[RequireComponent(typeof(ParticleSystemRenderer))]
 	public sealed class ParticleSystem : Component {
 		public float startLifetime { get; set; } = 5;
-		public bool isPlaying { get; private set; }
-		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 	}
 
 	public class Renderer : Component {
@@ -144,7 +128,6 @@ namespace UnityEngine {
 	}
 	public sealed class SpriteRenderer : Renderer {
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 	public sealed class ParticleSystemRenderer : Renderer { }
 
@@ -156,7 +139,6 @@ namespace UnityEngine {
 	}
 	public static class GUI {
 		internal static readonly List<string> labels = new List<string>();
-		public static void Label(Rect position, string text) => labels.Add(text);
 		public static void Label(Rect position, string text, GUIStyle style) => labels.Add(text);
 	}
 

@@ -215,7 +215,7 @@ namespace UnityEngine {
 			return (Object)map[original];
 		}
 		static GameObject CopyTree(GameObject s, GameObject parent, Dictionary<object, object> map) {
-			var c = new GameObject(s.name) { tag = s.tag, layer = s.layer };
+			var c = new GameObject(s.name) { tag = s.tag };
 			c.self = parent != null && s.self;
 			map[s] = c;
 			if (s.transform is RectTransform sr) { c.MakeRect(); ((RectTransform)c.transform).sizeDelta = sr.sizeDelta; ((RectTransform)c.transform).pivot = sr.pivot; }

@@ -11,7 +11,6 @@ namespace UnityEngine {
 		internal bool self = true, asset, keep;
 		public Transform transform { get; private set; }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
@@ -89,7 +88,6 @@ namespace UnityEngine {
 		}
 
 		public void SendMessage(string methodName) => Send(methodName, null, false);
-		public void SendMessage(string methodName, object value) => Send(methodName, value, true);
 		internal void Send(string method, object value, bool hasArg) {
 			foreach (var c in comps.ToArray())
 				if (c is MonoBehaviour mb && mb) Engine.Call(mb, method, value, hasArg);

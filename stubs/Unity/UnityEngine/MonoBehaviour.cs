@@ -28,18 +28,12 @@ namespace UnityEngine {
 			return false;
 		}
 		public void StopCoroutine(string methodName) => Engine.StopRoutines(c => c.owner == this && c.name == methodName);
-		public void StopCoroutine(IEnumerator routine) => Engine.StopRoutines(c => c.owner == this && c.routine == routine);
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() => Engine.StopRoutines(c => c.owner == this);
 
 		public void Invoke(string methodName, float time) {
 			if (Engine.Method(GetType(), methodName, false) == null) { Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called."); return; }
 			Engine.invokes.Add(new Engine.Pending { owner = this, name = methodName, at = Engine.time + time });
 		}
-		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
 		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.name == methodName);
-		public bool IsInvoking() => Engine.invokes.Exists(i => i.owner == this);
-		public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.name == methodName);
 	}
 
 	public class YieldInstruction { }

@@ -22,8 +22,6 @@ namespace UnityEngine {
 		public static void Destroy(Object obj) => Destroy(obj, 0f);
 		public static void Destroy(Object obj, float t) { if (obj) Engine.destroys.Add((obj, Engine.time + t)); }
 		public static Object FindObjectOfType(Type type) => Engine.Find(type).FirstOrDefault();
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object[] FindObjectsOfType(Type type) => Engine.Find(type).ToArray();
 		public static void DontDestroyOnLoad(Object target) {
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go) go.transform.root.gameObject.keep = true;
@@ -42,25 +40,20 @@ namespace UnityEngine {
 		public Transform transform => _go?.transform;
 		public override string name { get => _go != null ? _go.name : base.name; set { if (_go != null) _go.name = value; else base.name = value; } }
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-		public bool CompareTag(string tag) => gameObject.tag == tag;
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public Component GetComponent(Type type) => gameObject.GetComponent(type);
-		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
 	}
 
 	public class Behaviour : Component {
 		internal bool _enabled = true;
 		public bool enabled { get => _enabled; set { if (_enabled == value) return; _enabled = value; EnabledChanged(); } }
-		public bool isActiveAndEnabled => _enabled && gameObject != null && gameObject.activeInHierarchy;
 		internal virtual void EnabledChanged() { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute {
 		public Type m_Type0;
@@ -78,7 +71,5 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time => (float)Engine.time;
 		public static float deltaTime => Engine.dt;
-		public static float realtimeSinceStartup => (float)Engine.time;
-		public static int frameCount => Engine.frame;
 	}
 }

@@ -7,8 +7,6 @@ using System.Text.Json;
 namespace UnityEngine {
 	public static class PlayerPrefs {
 		internal sealed class Store {
-			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
@@ -25,20 +23,8 @@ namespace UnityEngine {
 				return store;
 			}
 		}
-		static void Put<T>(Dictionary<string, T> into, string key, T value) {
-			S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key);
-			into[key] = value;
-			Save();
-		}
-		public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-		public static void SetInt(string key, int value) => Put(S.ints, key, value);
-		public static void SetFloat(string key, float value) => Put(S.floats, key, value);
-		public static void SetString(string key, string value) => Put(S.strings, key, value);
-		public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-		public static void DeleteKey(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
+		public static void SetString(string key, string value) { S.strings[key] = value; Save(); }
 		public static void Save() {
 			var s = S;
 			Directory.CreateDirectory(EngineHost.DataPath);

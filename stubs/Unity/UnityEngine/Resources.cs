@@ -7,11 +7,9 @@ using System.Text;
 
 namespace UnityEngine {
 	public class TextAsset : Object {
-		public byte[] bytes { get; private set; }
 		public string text { get; private set; }
 		internal TextAsset(string name, byte[] data) {
 			this.name = name;
-			bytes = data;
 			int bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
 			text = Encoding.UTF8.GetString(data, bom, data.Length - bom);
 		}
@@ -20,8 +18,6 @@ namespace UnityEngine {
 
 	public static class Resources {
 		static readonly Dictionary<string, TextAsset> texts = new Dictionary<string, TextAsset>();
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance) {
 			if (Engine.prefabs.TryGetValue(path, out var prefab)) {
 				if (systemTypeInstance.IsAssignableFrom(typeof(GameObject))) return prefab;

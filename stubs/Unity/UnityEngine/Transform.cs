@@ -18,7 +18,6 @@ namespace UnityEngine {
 		public Vector3 position { get => _parent == null ? lp : _parent.TransformPoint(lp); set => lp = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		public Quaternion rotation { get => _parent == null ? lr : _parent.rotation * lr; set => lr = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 		public Vector3 lossyScale => _parent == null ? ls : Vector3.Scale(_parent.lossyScale, ls);
 
 		public Vector3 TransformPoint(Vector3 p) {
@@ -32,7 +31,6 @@ namespace UnityEngine {
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public void SetParent(Transform parent) => SetParent(parent, true);
 		public void SetParent(Transform parent, bool worldPositionStays) {
 			if (parent == _parent) return;
 			var go = gameObject;
@@ -57,14 +55,6 @@ namespace UnityEngine {
 		public Transform root => _parent == null ? this : _parent.root;
 		public int childCount => kids.Count;
 		public Transform GetChild(int index) => kids[index];
-		public Transform Find(string name) {
-			var t = this;
-			foreach (var part in name.Split('/')) {
-				t = t.kids.FirstOrDefault(k => k && k.name == part);
-				if (t == null) return null;
-			}
-			return t;
-		}
 		public IEnumerator GetEnumerator() => kids.ToList().GetEnumerator();
 	}
 

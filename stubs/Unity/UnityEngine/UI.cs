@@ -3,7 +3,6 @@ namespace UnityEngine.UI {
 	public class Image : MonoBehaviour {
 		public Image() { gameObject?.MakeRect(); }
 		public Sprite sprite { get; set; }
-		public Color color { get; set; } = Color.white;
 		public RectTransform rectTransform { get { gameObject.MakeRect(); return (RectTransform)transform; } }
 	}
 

@@ -1,6 +1,5 @@
-// Stand-in for the VK sign-in SDK: signs in one local player with the friends in VK/friends.json; invites, messages and shares are kept and printed.
+// Stand-in for the VK sign-in SDK: signs in one local player with the friends in VK/friends.json; invites, messages and shares are printed.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -8,7 +7,6 @@ using UnityEngine;
 
 public static class VKSdk {
 	public static bool IsLoggedIn { get; private set; }
-	public static readonly List<string> Invites = new List<string>(), Messages = new List<string>(), Shares = new List<string>();
 
 	// photos in friends.json are relative to the VK folder (served as file:// URLs)
 	static JsonNode Data() {
@@ -39,15 +37,14 @@ public static class VKSdk {
 		return new JsonObject { ["friends"] = list }.ToJsonString();
 	}
 
-	public static bool Invite(string uids, string text) { return Keep(Invites, "invite to " + uids + ": " + text); }
+	public static bool Invite(string uids, string text) { return Print("invite to " + uids + ": " + text); }
 
-	public static bool Message(string uids, string text) { return Keep(Messages, "message to " + uids + ": " + text); }
+	public static bool Message(string uids, string text) { return Print("message to " + uids + ": " + text); }
 
-	public static bool Share(string link, string text) { return Keep(Shares, "share " + link + ": " + text); }
+	public static bool Share(string link, string text) { return Print("share " + link + ": " + text); }
 
-	static bool Keep(List<string> list, string entry) {
+	static bool Print(string entry) {
 		if (!IsLoggedIn) return false;
-		list.Add(entry);
 		Debug.Log("[VK] " + entry);
 		return true;
 	}
