@@ -23,6 +23,7 @@ public class PlayerRun {
 		};
 		info.Environment["WIC_DATA"] = DataDir;
 		info.Environment["WIC_SERVER"] = "http://127.0.0.1:" + port;
+		info.Environment["LC_ALL"] = "C"; // a phone without a language of its own: English, whatever this machine's locale
 		using Process p = Process.Start(info);
 		p.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
 		p.StandardInput.Close();

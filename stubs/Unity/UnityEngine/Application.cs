@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine): Application (paths, platform, language, scene loading, URLs).
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -16,7 +17,8 @@ namespace UnityEngine {
 		public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.DataPath); return EngineHost.DataPath; } }
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
+		// the machine's UI language (LANG, LC_ALL...) by its English name; English where it has none
+		public static SystemLanguage systemLanguage => Enum.TryParse(CultureInfo.CurrentUICulture.EnglishName.Split(" (")[0], out SystemLanguage l) ? l : SystemLanguage.English;
 		public static string bundleIdentifier => "com.example.puzzlegame.free";
 		public static AsyncOperation LoadLevelAsync(string levelName) => Engine.LoadLevelAsync(levelName);
 		public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
