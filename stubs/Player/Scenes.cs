@@ -12,7 +12,7 @@ static class Scenes {
 		("WIC_Loading", typeof(WindowLoading)),
 		("WIC_LoadingHint", typeof(WindowLoadingHint)), // its HintBoard comes with its `hint` field
 		("WIC_MainMenu", typeof(WindowInitialLogin)), // + the AutoPanel menu, below
-		("WIC_Puzzle", typeof(WindowStage)), // + StageListScroller and the stage pages, below
+		("WIC_Puzzle", typeof(WindowStage)), // + an AutoPanel, StageListScroller and the stage pages, below
 		("WIC_MainGame", typeof(WindowGame)),
 	};
 	// window classes that are parts of other objects, not popups of SceneObjects.windows
@@ -127,6 +127,7 @@ static class Scenes {
 		// WIC_Puzzle: a StageListScroller moves the stage pages, 9 units apart (its page step), WindowStage.stages lists them
 		var map = (WindowStage)Filler.Windows[typeof(WindowStage)];
 		map.AvailableShowReel = true; // back on the map with a free spin waiting, the wheel opens by itself
+		map.panels = new[] { (AutoPanel)Filler.Part(map.gameObject, typeof(AutoPanel), 1) }; // as the menu's: its back button's openMainMenu
 		var scroller = (StageListScroller)Filler.Add(Filler.Child(Filler.Body(map), "StageListScroller"), typeof(StageListScroller));
 		for (int i = 0; i < StagePages; i++) {
 			var page = Filler.Child(scroller.gameObject, "Stage" + (i + 1));
