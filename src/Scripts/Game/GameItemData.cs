@@ -6,6 +6,8 @@ using System.Collections.Generic;
 // {"id":64,"name":"Fox","attributes":["red","animal"],"weights":[2,1],"image":"fox.png","md5":"..."}
 public class GameItemData {
 	private Dictionary<string, object> initialData;
+	private int id;
+	private string name;
 	private List<string> attributes = new List<string>();
 	private List<int> weights = new List<int>();
 	private Sprite itemSprite;
@@ -13,8 +15,8 @@ public class GameItemData {
 
 	public GameItemData(Dictionary<string, object> data) {
 		initialData = data;
-		ID = (int)data.GetValueL("id");
-		Name = data.GetValueS("name");
+		id = (int)data.GetValueL("id");
+		name = data.GetValueS("name");
 		object list;
 		if (data.TryGetValue("attributes", out list)) {
 			foreach (object o in (List<object>)list) attributes.Add(Convert.ToString(o));
@@ -25,8 +27,8 @@ public class GameItemData {
 		Singleton<NetworkHelper>.Instance.LoadSprite(data.GetValueS("image"), OnSpriteLoaded, data.GetValueS("md5"));
 	}
 
-	public int ID { get; private set; }
-	public string Name { get; private set; }
+	public int ID { get { return id; } }
+	public string Name { get { return name; } }
 	public List<string> Attributes { get { return attributes; } }
 	public List<int> Weights { get { return weights; } }
 	public Sprite ItemSprite { get { return itemSprite; } }

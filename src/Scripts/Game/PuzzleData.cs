@@ -3,15 +3,16 @@ using System;
 // one puzzle piece of the map ("stage_puzzle") and its running attempt
 public class PuzzleData {
 	private int pairs;
+	private int scoreCount;
 
-	public int StageNumber { get; set; }
-	public int PuzzleNumber { get; set; }
-	public PuzzleData PreviousPuzzle { get; set; }
-	public Quest PuzzleQuest { get; set; }
+	public int StageNumber;
+	public int PuzzleNumber;
+	public PuzzleData PreviousPuzzle;
+	public Quest PuzzleQuest;
 
-	public int MovesCount { get; set; }
-	public int AdditionalMoves { get; set; }
-	public int ScoreCount { get; private set; }
+	public int MovesCount;
+	public int AdditionalMoves;
+	public int ScoreCount { get { return scoreCount; } }
 
 	public static string CalcID(int stage, int puzzle) {
 		return stage + "_" + puzzle;
@@ -35,7 +36,7 @@ public class PuzzleData {
 
 	public void loadLevel(bool replay) {
 		try {
-			MovesCount = AdditionalMoves = ScoreCount = pairs = 0;
+			MovesCount = AdditionalMoves = scoreCount = pairs = 0;
 			Singleton<Game>.Instance.LoadGame(this, replay);
 		} catch {
 			Logging.LogWarning("[PuzzleData] loadLevel dropped");
@@ -43,12 +44,12 @@ public class PuzzleData {
 	}
 
 	public void addPair(int points) {
-		ScoreCount += points;
+		scoreCount += points;
 		pairs++;
 	}
 
 	public void removePair(int points) {
-		ScoreCount -= points;
+		scoreCount -= points;
 		pairs--;
 	}
 
