@@ -5,13 +5,13 @@ using System.Linq;
 using Xunit;
 
 public class LivesTests {
-	static readonly string[] Shop = { "wait 5", "signal WIC_MainMenu AsGuest", "signal WIC_MainMenu/contents/Coins Add", "wait 1", "signal WindowShop hideWindow", "wait 1" };
+	// the player opens the shop from the menu and closes it: the game takes the server's shop settings (data/shop.json)
+	internal static readonly string[] Shop = { "wait 5", "signal WIC_MainMenu AsGuest", "signal WIC_MainMenu/contents/Coins Add", "wait 1", "signal WindowShop hideWindow", "wait 1" };
 
 	[Fact]
 	public void SpentLivesOpenNoLivesAndOneComesBackAfterTheRestoreTime() {
 		var run = new PlayerRun();
-		// the player opens the shop and closes it (the game takes the server's shop settings, data/shop.json: 20 minutes a life);
-		// the first start and four restarts spend the five lives; the fifth restart finds none
+		// with the server's 20 minutes a life, the first start and four restarts spend the five lives; the fifth restart finds none
 		string output = run.Run(Shop.Concat(WinLoseTests.Level1).Concat(Enumerable.Repeat(new[] { "signal WIC_MainGame restartGame", "wait 4" }, 5).SelectMany(c => c)).Append("show").ToArray());
 		Assert.Contains("windows: WindowNoLives", output);
 		Assert.Matches("timeToLifeTimer \"(20:00|19:5\\d)\"", output);

@@ -38,14 +38,14 @@ public class MapTests {
 		Assert.Contains(Map + "Stage3/contents/levelLabel \"Stage 3\"", s[3]); // the last page, and no further
 	}
 
-	// stage 1 done, stage 2 (3 keys) tapped and bought with coins
-	static string[] BuyStage2(int coins) => Shows(WithProfile("\"coins\":" + coins + ",\"stars\":{" + string.Join(",", Enumerable.Range(1, 20).Select(i => "\"1_" + i + "\":1")) + "}")
+	// stage 1 done, stage 2 (3 keys) tapped and bought with 500 coins
+	static string[] BuyStage2() => Shows(WithProfile("\"coins\":500,\"stars\":{" + string.Join(",", Enumerable.Range(1, 20).Select(i => "\"1_" + i + "\":1")) + "}")
 		.Run("wait 5", "signal WIC_MainMenu AsGuest", "signal WIC_MainMenu openPuzzle", "wait 3", "signal " + Map + "Stage2 Unlock", "wait 1", "show",
 			"signal WindowRequestKey BuyKeys", "wait 1", "signal WindowOpenPuzzleNow Buy", "wait 1", "tap " + Map + "Stage2/contents/puzzles1", "wait 1", "show"));
 
 	[Fact]
 	public void BuyingOpensTheLockedStage() {
-		var s = BuyStage2(500);
+		var s = BuyStage2();
 		Assert.Contains("windows: WindowRequestKey", s[0]);
 		Assert.Contains(Map + "Stage2/contents/lockedLevel", s[0]);
 		Assert.Contains("coinsText \"350\"", s[1]);
