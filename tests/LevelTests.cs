@@ -62,11 +62,14 @@ public class LevelTests {
 		Assert.NotEqual("", Shown(shows[^2], 6, "iconRenderer"));
 		Assert.Contains("Pairs: 2/6", shows[^1]);
 		Assert.Equal("", Shown(shows[^1], 6, "iconRenderer"));
-		// BLOCKED (2_1, cell 0 chained to cells 1 and 4): no zoom until both neighbours are paired
+		// BLOCKED (2_1, cell 0 chained to cells 1 and 4): no tap and no zoom until both neighbours are paired; then, the zoom closed, it pairs (with 3)
 		string zoom = "signal " + Tile(0) + " CheckZoom";
-		shows = stage2.Run(Play(2, 1, zoom).Concat(MagicPair(1, 4)).Append(zoom).Append("show").ToArray()).Split("scene: ");
-		Assert.Equal("", Shown(shows[^2], 0, "tailName"));
-		Assert.NotEqual("", Shown(shows[^1], 0, "tailName"));
+		string blocked = stage2.Run(Play(2, 1, "tap " + Tile(0), zoom).Concat(MagicPair(1, 4)).Append(zoom).Append("show").Concat(new[] { "tap Shadow", "wait 1", "tap " + Tile(0), "tap " + Tile(3), "wait 1", "show" }).ToArray());
+		Assert.Contains("error: " + Tile(0) + " is behind WIC/scenes/WIC_MainGame/contents/" + Tile(0) + "/chainRight", blocked);
+		shows = blocked.Split("scene: ");
+		Assert.Equal("", Shown(shows[^3], 0, "tailName"));
+		Assert.NotEqual("", Shown(shows[^2], 0, "tailName"));
+		Assert.Contains("Pairs: 2/6", shows[^1]);
 		// FLIPPED (1_18): a face-down tile is selected by its turning clip
 		string flipped = run.Run(Play(1, 18, "tap " + Tile(0), "wait 0.5", "tap " + Tile(1), "wait 0.5").ToArray());
 		Assert.Contains("score \"1/14\"", flipped);

@@ -94,8 +94,10 @@ static class Program {
 		return "unknown command (wait S, tap PATH, signal PATH METHOD, swipe PATH DX DY, show, pause, resume, quit)";
 	}
 
-	// a shown mask covers the screen: a tap-taking object out of the scene (shown by its clip's "visible", as in show) in front of go (smaller z) gets go's taps
+	// a shown mask covers the screen: a tap-taking object out of the scene (shown by its clip's "visible", as in show) in front of go (smaller z) gets go's taps;
+	// a chained tile (GameItem.Blocked) is covered by its first closed chain, which takes the tap and does nothing with it
 	static GameObject Cover(GameObject go) {
+		if (go.GetComponent<GameItem>() is GameItem t && t.Blocked) return new[] { t.chainLeft, t.chainRight, t.chainTop, t.chainBottom }.First(c => !c.GetBool("opened")).gameObject;
 		var so = SceneObjects.Last();
 		IEnumerable<GameObject> Shown(GameObject g) => !g.activeInHierarchy || g.GetComponent<Animator>() is Animator a && !a.GetBool("visible") ? Enumerable.Empty<GameObject>() : Kids(g).SelectMany(Shown).Prepend(g);
 		return EngineHost.Roots().Where(r => !so || r != so.transform.root.gameObject).SelectMany(Shown)

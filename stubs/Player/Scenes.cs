@@ -147,6 +147,8 @@ static class Scenes {
 			Filler.Fill(c, 1);
 		}
 		foreach (var c in top) Filler.Fill(c, 0);
+		var note = (WindowNotification)Filler.Windows[typeof(WindowNotification)]; // each answer's text is part of its button: a hidden button hides it
+		foreach (var (text, button) in new[] { (note.yes, note.YesButton), (note.no, note.NoButton), (note.ok, note.OkButton) }) text.transform.SetParent(button.transform, false);
 		root.SetActive(true);
 	}
 }
