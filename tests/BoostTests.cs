@@ -38,8 +38,9 @@ public class BoostTests {
 	[Fact]
 	public void UndoBringsThePairBackWithItsScore() {
 		string[] shows = Shows(Profile(0, ",\"magicTouch\":1,\"undoMove\":1"), 1, 1,
-			new[] { "signal Undo Use", "show", "signal WindowNotification hideWindow" }.Concat(MagicPair(0, 1)).Concat(new[] { "signal Undo Use", "wait 1" }).ToArray());
+			new[] { "signal Undo Use", "show", "tap " + Tile(0), "signal WindowNotification hideWindow" }.Concat(MagicPair(0, 1)).Concat(new[] { "signal Undo Use", "wait 1" }).ToArray());
 		Assert.Contains("There is no move to undo.", shows[^2]);
+		Assert.Contains("error: " + Tile(0) + " is behind ShadowMask/ShadowMask(Clone)/Shadow, which takes the tap", shows[^2]); // the notice's shadow covers the board
 		Assert.Contains("Undo/count \"+\"", shows[^1]);
 		Assert.Contains("Pairs: 0/4", shows[^1]);
 		Assert.Contains("score \"0\"", shows[^1]);

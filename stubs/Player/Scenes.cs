@@ -46,9 +46,11 @@ static class Scenes {
 
 	public static void Register() {
 		Prefab("Prefabs/UILocker", go => { }); // SceneLoader only switches it on and off
-		Prefab("Prefabs/ShadowMask", go => { // ShadowMask reads its Animator ("visible"); a Shadow button under it takes taps
+		Prefab("Prefabs/ShadowMask", go => { // ShadowMask reads its Animator ("visible"); a Shadow button under it takes taps, shown and hidden by that clip, none of its own
 			go.AddComponent<Animator>();
-			Filler.Part(Filler.Child(go, "Shadow"), typeof(Shadow), 1);
+			var shadow = Filler.Child(go, "Shadow");
+			shadow.AddComponent<BoxCollider2D>();
+			shadow.AddComponent<Shadow>();
 		});
 		Prefab("Prefabs/HintText", go => Filler.Part(go, typeof(TextSetter), 1));
 		Prefab("Prefabs/TutorialMask", go => { go.AddComponent<Animator>(); Filler.Part(go, typeof(TutorialMask), 1); });
@@ -109,6 +111,7 @@ static class Scenes {
 			top.Add(Filler.Windows[Pseudo[i].type] = w);
 		}
 		var holder = Filler.Child(root, "windows");
+		holder.transform.localPosition = new Vector3(0, 0, -5); // the popups lie in front of the scenes, as the phone's window prefabs do
 		foreach (var t in typeof(WindowBase).Assembly.GetTypes()
 			.Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && !Parts.Contains(t) && !Pseudo.Any(p => p.type == t))
 			.OrderBy(t => t.Name)) {
