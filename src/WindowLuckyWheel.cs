@@ -119,13 +119,13 @@ public class WindowLuckyWheel : LastWindowBehavior<WindowLuckyWheel> {
         dest = c*360 + sectorSize * (winSector - .5f);
         LeanTween.value( base.gameObject, curr, dest, rotationTime ).setEase( LeanTweenType.easeOutCubic ).setOnUpdate( (float value)=>{
             Vector3 euler = reelTransform.eulerAngles;
-            float spinDelta = euler.z - value;
+            float spinDelta = Mathf.DeltaAngle( euler.z, value );
             euler.z = value;
             int s = (int)value / (int)sectorSize;
             reelTransform.eulerAngles = euler;
             if ( s > sectorsRotated ) {
                 float playSpeed = spinDelta / sectorMoveSize;
-                playSpeed = Mathf.Clamp( 1, 5, playSpeed );
+                playSpeed = Mathf.Clamp( playSpeed, 1, 5 );
                 sectorsRotated = s;
                 PlayArrow( playSpeed );
             }

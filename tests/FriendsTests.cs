@@ -31,8 +31,8 @@ public class FriendsTests {
 	public void AcceptedGiftsBecomeLivesAndLeaveTheMailbox() {
 		var run = new PlayerRun();
 		run.Run("wait 5");
-		WinLoseTests.Profile(run, s => { s["lives"] = 3; s["lastUsedLive"] = DateTime.Now.Ticks; });
-		// the requests come first (answered), then the gifts
+		WinLoseTests.Profile(run, s => { s["lives"] = 3; s["lastUsedLive"] = DateTime.Now.Ticks; s["tutorialStep"] = 42; });
+		// the requests come first (answered), then the gifts; the keys left then open their window by themselves (tutorial done)
 		string output = Verbose(run, SignIn.Concat(new[] { "signal WIC_MainMenu Mails", "wait 1", "signal WindowHelpYourFriends Accept", "wait 1",
 			"signal WIC_MainMenu Mails", "wait 1", "show", "signal WindowHelpYourFriends Accept", "wait 1", "signal WIC_MainMenu Mails", "wait 1", "show" }).ToArray());
 		Assert.Contains("POST /user/send_life/vk1001 200 {\"to\":[\"vk1002\"]", output);
@@ -41,6 +41,7 @@ public class FriendsTests {
 		string last = output.Substring(output.LastIndexOf("scene:"));
 		Assert.Contains("text WIC/scenes/WIC_MainMenu/contents/Lives/lifes \"5\"", last);
 		Assert.Contains("Title1Text \"Keys\"", last); // the second fetch holds no gift
+		Assert.Contains("windows: WindowRequestKey, WindowHelpYourFriends", last);
 	}
 
 	[Fact]

@@ -12,5 +12,9 @@ public class StartTests {
 		string second = run.Run("wait 5", "show");
 		Assert.Contains("scene: WIC_MainMenu", second);
 		Assert.Contains("Coins/coinsText \"1000\"", second);
+		// a saved field that no longer reads as its type keeps its default; the fields after it load and stay saved
+		WinLoseTests.Profile(run, save => save["lockedLevelOpened"] = "maybe");
+		Assert.Contains("Coins/coinsText \"1000\"", run.Run("wait 5", "show"));
+		Assert.Equal(1000, (int)WinLoseTests.Profile(run)["coins"]);
 	}
 }

@@ -33,8 +33,10 @@ public class CropSprite : MonoBehaviour {
         
 		Sprite newSprite = Sprite.Create(originalTexture, new Rect(0, 0, toTextureWidth, toTextureHeight), new Vector2(0, 0), pixelsPerUnit);
         
-		if (croppedSpriteObj) 
+		if (croppedSpriteObj) {
+			Destroy(croppedSpriteObj.GetComponent<SpriteRenderer>().sprite);
 			Destroy(croppedSpriteObj);
+		}
         
 		croppedSpriteObj = new GameObject("CroppedSprite");
 		SpriteRenderer croppedRenderer = croppedSpriteObj.AddComponent<SpriteRenderer>();

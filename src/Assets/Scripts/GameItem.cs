@@ -125,15 +125,16 @@ public class GameItem : ButtonBehaviour
             Game.OnMagicTouchChanged += OnMagicTouchChanged;
             OnMagicTouchChanged();
         }
-        catch
+        catch (System.Exception e)
         {
-            Logging.LogWarning("[GameItem] Start dropped");
+            Logging.LogWarning("[GameItem] Start dropped\n" + e);
         }
     }
 
     void OnDestroy()
     {
         Game.OnMagicTouchChanged -= OnMagicTouchChanged;
+        ShadowMask.OnMaskClicked -= ReverZoom;
     }
 
     public void OnMagicTouchChanged()

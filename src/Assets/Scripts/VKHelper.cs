@@ -10,6 +10,9 @@ public class VKHelper : MonoBehaviour, SocialInterface {
 	private bool lastLogined;
 
 	private VKHelper() {
+	}
+
+	private void Awake() {
 		StartCoroutine("Refresh");
 	}
 

@@ -159,6 +159,7 @@ public class WindowHelpYourFriends : LastWindowBehavior<WindowHelpYourFriends>
 		try
 		{
 			List<object> box = (List<object>)data["requests"];
+			requests.Clear();
 			ReadMails(box, ref requests, false, string.Empty);
 			callOnMailChanged();
 			RefreshBox();

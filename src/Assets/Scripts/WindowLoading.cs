@@ -9,10 +9,10 @@ public class WindowLoading : WindowBase
 	{
 		try
 		{
-			Singleton<SaveManager>.Instance.Prepare();
 			base.Awake();
+			Singleton<SaveManager>.Instance.Prepare();
 		}
-		catch { Logging.LogWarning("[WindowLoading] Awake dropped"); }
+		catch(System.Exception e) { Logging.LogWarning("[WindowLoading] Awake dropped\n" + e); }
 	}
 
 	public override void Activate()
@@ -37,7 +37,7 @@ public class WindowLoading : WindowBase
 				launched = true;
 			}
 		}
-		catch { Logging.LogWarning("[WindowLoading] Update dropped"); }
+		catch(System.Exception e) { Logging.LogWarning("[WindowLoading] Update dropped\n" + e); }
 	}
 
 	public override bool TopWindow()

@@ -347,6 +347,7 @@ public class WindowShop : LastWindowBehavior<WindowShop>
             if (data.ContainsKey("shop"))
             {
                 List<object> arr = data["shop"] as List<object>;
+                shopItems.Clear();
                 foreach (object o in arr)
                 {
                     ShopItemData item = new ShopItemData(o as Dictionary<string, object>);

@@ -29,6 +29,9 @@ public class Game : Singleton<Game> {
     private static bool    onReplay = false; //режим запуска уровня
 
 	protected Game () {
+	}
+
+	void Awake () {
         StartRefreshShop();
 	}
 

@@ -499,7 +499,7 @@ public class TutorialManager : Singleton< TutorialManager >
 				StartCoroutine("Wait");
 			}
 		}
-		catch { Logging.LogWarning("[TutorialManager] OnClickTutorialCat dropped"); }
+		catch (System.Exception e) { Logging.LogWarning("[TutorialManager] OnClickTutorialCat dropped\n" + e); }
 	}
 	
 	private IEnumerator Wait()

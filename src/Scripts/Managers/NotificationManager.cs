@@ -25,8 +25,8 @@ public class NotificationManager : Singleton<NotificationManager> {
 		    	ClearNotifications();
 		    }
         }
-        catch {
-            Logging.LogWarning("[NotificationManager] OnApplicationPause dropped");
+        catch (Exception e) {
+            Logging.LogWarning("[NotificationManager] OnApplicationPause dropped\n" + e);
         }
 	}
 

@@ -48,8 +48,8 @@ public class SaveManager : Singleton<SaveManager> {
 			Singleton<TutorialManager>.Instance.Prepare();
 			Singleton<TutorialManager>.Instance.AfterLoad();
 			Singleton<StatInformer>.Instance.Prepare();
-		} catch {
-			Logging.LogWarning("[SaveManager] Prepare dropped");
+		} catch (Exception e) {
+			Logging.LogWarning("[SaveManager] Prepare dropped\n" + e);
 		}
 		loaded = true;
 		Save();
@@ -66,9 +66,13 @@ public class SaveManager : Singleton<SaveManager> {
 		foreach (FieldInfo f in typeof(SaveData).GetFields()) {
 			object v;
 			if (!dict.TryGetValue(f.Name, out v) || v == null) continue;
-			if (f.FieldType == typeof(DateTime)) v = new DateTime(Convert.ToInt64(v));
-			else if (f.FieldType != typeof(Dictionary<string, object>)) v = Convert.ChangeType(v, f.FieldType);
-			f.SetValue(data, v);
+			try {
+				if (f.FieldType == typeof(DateTime)) v = new DateTime(Convert.ToInt64(v));
+				else if (f.FieldType != typeof(Dictionary<string, object>)) v = Convert.ChangeType(v, f.FieldType);
+				f.SetValue(data, v);
+			} catch (Exception e) {
+				Logging.LogWarning("[SaveManager] Load dropped " + f.Name + "\n" + e);
+			}
 		}
 	}
 

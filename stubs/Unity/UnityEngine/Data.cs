@@ -2,8 +2,6 @@
 // textures, sprites, audio, text meshes, animators, cameras, particles, renderers, colliders, GUI, Input.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine {
@@ -17,49 +15,17 @@ namespace UnityEngine {
 	}
 
 	public sealed class Texture2D : Texture {
-		byte[] data;
 		public Texture2D(int width, int height) { w = width; h = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 
-		// Keeps the encoded bytes and takes the size from the PNG header; anything else gives Unity's 8x8 error texture.
+		// Takes the size from the PNG header; anything else gives Unity's 8x8 error texture.
 		public bool LoadImage(byte[] data) {
 			bool png = data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G';
-			this.data = png ? data : null;
 			w = png ? Big(data, 16) : 8;
 			h = png ? Big(data, 20) : 8;
 			return png;
 		}
-		public byte[] EncodeToPNG() => data ?? BlankPng(Math.Max(1, w), Math.Max(1, h));
-
 		static int Big(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
-		static byte[] BlankPng(int width, int height) {
-			var ms = new MemoryStream();
-			ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-			var ihdr = new byte[13];
-			Put(ihdr, 0, width); Put(ihdr, 4, height);
-			ihdr[8] = 8; ihdr[9] = 6;
-			Chunk(ms, "IHDR", ihdr);
-			var pixels = new MemoryStream();
-			using (var z = new ZLibStream(pixels, CompressionLevel.Optimal, true))
-				for (int y = 0; y < height; y++) z.Write(new byte[1 + width * 4]);
-			Chunk(ms, "IDAT", pixels.ToArray());
-			Chunk(ms, "IEND", new byte[0]);
-			return ms.ToArray();
-		}
-		static void Put(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
-		static void Chunk(Stream s, string type, byte[] body) {
-			var b = new byte[body.Length + 12];
-			Put(b, 0, body.Length);
-			for (int i = 0; i < 4; i++) b[4 + i] = (byte)type[i];
-			body.CopyTo(b, 8);
-			uint c = 0xFFFFFFFF;
-			for (int i = 4; i < body.Length + 8; i++) {
-				c ^= b[i];
-				for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-			}
-			Put(b, body.Length + 8, (int)~c);
-			s.Write(b);
-		}
 	}
 
 	public sealed class Sprite : Object {

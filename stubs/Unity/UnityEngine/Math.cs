@@ -89,6 +89,7 @@ namespace UnityEngine {
 		public static int Min(int a, int b) => a < b ? a : b;
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		public static float DeltaAngle(float current, float target) { float d = (target - current) % 360f; return d > 180f ? d - 360f : d <= -180f ? d + 360f : d; }
 	}
 
 	public static class Random {

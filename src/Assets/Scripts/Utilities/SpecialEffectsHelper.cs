@@ -95,7 +95,7 @@ public class SpecialEffectsHelper : Singleton<SpecialEffectsHelper>
 	
 	IEnumerator PlayTextFXAnim(TextSetter effect, List<string> texts)
 	{
-		if(texts.Count >= 0)
+		if(texts.Count > 0)
 		{
 			SetTextFXAnim(effect, texts[0]);
 			
@@ -112,6 +112,9 @@ public class SpecialEffectsHelper : Singleton<SpecialEffectsHelper>
 			yield return false;
 		}
 		
-		StartCoroutine(PlayTextFXAnim(effect, texts));
+		if(texts.Count > 0)
+		{
+			StartCoroutine(PlayTextFXAnim(effect, texts));
+		}
 	}
 }

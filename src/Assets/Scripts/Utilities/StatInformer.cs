@@ -31,9 +31,10 @@ public class StatInformer : Singleton<StatInformer>
 		OnChanged();
 	}
 	
-	void OnDetroy()
+	public override void OnDestroy()
 	{
 		SharedConfig.OnChanged -= OnChanged;
+		base.OnDestroy();
 	}
 	
 	void OnChanged()

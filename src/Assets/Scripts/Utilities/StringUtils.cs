@@ -33,6 +33,6 @@ public static class StringUtils
 	{
 		int index = StringUtils.SplitIntOnString(puzzleName);
 		
-		return index/(5);
+		return index/(4);
 	}
 }

@@ -234,7 +234,7 @@ public class ImageCache : Singleton<ImageCache> {
 		string MD5 = isMD5 ? str : string.Empty;
 		
 		
-		File.WriteAllBytes(Application.persistentDataPath + "/" + key, result.texture.EncodeToPNG());
+		File.WriteAllBytes(Application.persistentDataPath + "/" + key, result.bytes);
 
 		Sprite sprite = GetSpriteOnCash(key, MD5, isMD5 ? key : str);
 		if (sprite != null)	{

@@ -219,6 +219,7 @@ public abstract class WindowBase : TransformHelper
 
 	public void hideWindowMute() {
 		AudioClip sound = WindowOutSound;
+		WindowOutSound = null;
 		hideWindow();
 		WindowOutSound = sound;
 	}

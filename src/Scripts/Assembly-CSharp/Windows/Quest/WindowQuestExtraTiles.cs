@@ -11,8 +11,8 @@ public class WindowQuestExtraTiles : WindowBuyBoost
 			base.Start();
 			SaveManager.OnBoostsChanged += RefreshPrices;
 			RefreshPrices();
-		} catch {
-			Logging.LogWarning("[WindowQuestExtraTiles] Start dropped");
+		} catch (System.Exception e) {
+			Logging.LogWarning("[WindowQuestExtraTiles] Start dropped\n" + e);
 		}
 	}
 	

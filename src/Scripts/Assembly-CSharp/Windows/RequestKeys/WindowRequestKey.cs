@@ -109,6 +109,7 @@ public class WindowRequestKey : LastWindowBehavior<WindowRequestKey>
 	
 	public bool TryShowMails()
 	{
+		newKeys = LastWindowBehavior<WindowHelpYourFriends>.Last().Keys().Count;
 		if (lastKeys != newKeys && WindowHelpYourFriends.AutoShowAvailable())
 		{
 			showWindow();

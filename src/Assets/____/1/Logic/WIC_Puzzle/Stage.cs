@@ -135,8 +135,9 @@ public class Stage : WindowBase {
 
 					Logging.Log("[Stage] setState " + _stageNumber + " set quest compleated");
 				}
-				catch
+				catch (System.Exception e)
 				{
+					Logging.LogWarning("[Stage] setState " + _stageNumber + " set quest dropped\n" + e);
 				}
 
 				if (puzzle.Data.Available && !_coming)

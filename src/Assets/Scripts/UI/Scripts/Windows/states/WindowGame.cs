@@ -671,7 +671,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
     }
 
 	public int TilesLast(){
-		return this.showedItems.Count + this.levelItems.Count;
+		return this.showedItems.Count + (this.levelItems == null ? 0 : this.levelItems.Count);
 	}
 	public string LastIDs(){
 		List<int> ints = new List<int>();
