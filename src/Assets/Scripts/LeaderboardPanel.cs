@@ -153,10 +153,14 @@ public class LeaderboardPanel : MonoBehaviour
             }
 
         }
-	    catch
+	    catch(System.Exception e)
 	    {
-		    Logging.LogWarning("[LeaderboardPanel] GetLB dropped");
+		    Logging.LogWarning("[LeaderboardPanel] GetLB dropped\n" + e);
 		    Singleton<StatInformer>.Instance.RequestsDropped++;
+		    if (loading != null)
+		    {
+			    loading.SetActive(false);
+		    }
 	    }
     }
 }

@@ -191,8 +191,8 @@ public class WindowAdReward : LastWindowBehavior<WindowAdReward>
 
 	public static void TryAutoShow() {
 		if (waitedRewards > 0 && WindowHelpYourFriends.AutoShowAvailable()) {
-			waitedRewards--;
 			if (Last()) {
+				waitedRewards--;
 				Last().GetRandomReward();
 			}
 		}

@@ -409,8 +409,10 @@ public class Game : Singleton<Game> {
 
             WindowHelpYourFriends.ChangeLockAutoShow (true);
 
-            Singleton <ImageCache>.Instance.ClearCallbackCache ();
-            Singleton <NetworkCache>.Instance.ClearCallbackCache ();
+            if (clearCash) {
+                Singleton <ImageCache>.Instance.ClearCallbackCache ();
+                Singleton <NetworkCache>.Instance.ClearCallbackCache ();
+            }
             Singleton <SceneLoader>.Instance.LoadLevel (level); 
         }
         catch {

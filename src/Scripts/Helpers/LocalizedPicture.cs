@@ -26,8 +26,8 @@ public class LocalizedPicture : MonoBehaviour {
             TextManager.OnSetLanguage += RefreshImage;
             RefreshImage();
         }
-        catch {
-            Logging.LogWarning("[LocalizedPicture] Start dropped");
+        catch (System.Exception e) {
+            Logging.LogWarning("[LocalizedPicture] Start dropped\n" + e);
         }
     }
 

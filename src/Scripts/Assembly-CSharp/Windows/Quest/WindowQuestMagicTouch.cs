@@ -11,8 +11,8 @@ public class WindowQuestMagicTouch : WindowBuyBoost
 			base.Start();
 			SaveManager.OnBoostsChanged += RefreshPrices;
 			RefreshPrices();
-		} catch {
-			Logging.LogWarning("[WindowQuestMagicTouch] Start dropped");
+		} catch (System.Exception e) {
+			Logging.LogWarning("[WindowQuestMagicTouch] Start dropped\n" + e);
 		}
 	}
 	

@@ -11,8 +11,8 @@ public class WindowQuestXRay : WindowBuyBoost
 			base.Start();
 			SaveManager.OnBoostsChanged += RefreshPrices;
 			RefreshPrices();
-		} catch {
-			Logging.LogWarning("[WindowQuestXRay] Start dropped");
+		} catch (System.Exception e) {
+			Logging.LogWarning("[WindowQuestXRay] Start dropped\n" + e);
 		}
 	}
 	
