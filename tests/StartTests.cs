@@ -1,7 +1,7 @@
 using Xunit;
 
 public class StartTests {
-	// issue 10: the preloader loads scene WIC and the main menu shows a new user's profile; a restart on the same data folder keeps it
+	// the preloader loads scene WIC and the main menu shows a new user's profile; a restart on the same data folder keeps it
 	[Fact]
 	public void StartsToTheMainMenu() {
 		var run = new PlayerRun();

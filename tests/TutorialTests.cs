@@ -7,7 +7,7 @@ public class TutorialTests {
 	static int Step(PlayerRun run) => (int)WinLoseTests.Profile(run)["tutorialStep"];
 	static string Tile(int i) => $"tap buttons/gameButton(Clone)[{i}]";
 
-	// issue 23: a new profile walks the first level's block (apple 64, strawberry 148, any tile) behind the mask; the step is saved,
+	// a new profile walks the first level's block (apple 64, strawberry 148, any tile) behind the mask; the step is saved,
 	// and a restart inside the block goes back to its start
 	[Fact]
 	public void FirstLevelBlockWalksBehindTheMaskAndIsSaved() {
