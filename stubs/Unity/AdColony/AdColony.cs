@@ -1,10 +1,6 @@
 // Stand-in for the AdColony Unity plugin 2.x: no ad is ever available; every call is printed.
 using UnityEngine;
 
-namespace AdColonyNative {
-	static class Marker {}
-}
-
 public static class AdColony {
 	public delegate void VideoStartedDelegate();
 	public delegate void VideoFinishedDelegate(bool ad_shown);

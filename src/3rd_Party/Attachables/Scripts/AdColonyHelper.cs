@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using AdColonyNative;
-
 public class AdColonyHelper : Singleton<AdColonyHelper>
 {
 	public delegate void V4VCAction(bool success, string name, int amount);
