@@ -42,7 +42,7 @@ public class ScrolledContainer : SwipeDetector {
 			t.gameObject.SetActive(toggle);
 		}
 		nextPosY-=topMoveBorder;
-		nextPosY= nextPosY*1f/(bottomMoveBorder-topMoveBorder);
+		nextPosY= nextPosY/(bottomMoveBorder-topMoveBorder);
 		if (progress!=null) progress.SetProgress(nextPosY);
 	}
 	[Signal]

@@ -10,8 +10,8 @@ public class WindowBuyBoost : WindowBase
 	public override void Awake() {
 		try {
 			base.Awake();
-			WindowShop.OnShopChanged += new WindowShop.ShopAction(MarkUpdated);
-			WindowShop.OnClose += new WindowShop.ShopAction(OnClosedShop);
+			WindowShop.OnShopChanged += MarkUpdated;
+			WindowShop.OnClose += OnClosedShop;
 			MarkUpdated();
 		} catch {
 			Logging.LogWarning("[WindowBuyBoost] Awake dropped");
@@ -19,8 +19,8 @@ public class WindowBuyBoost : WindowBase
 	}
 
 	public virtual void OnDestroy() {
-		WindowShop.OnShopChanged -= new WindowShop.ShopAction(MarkUpdated);
-		WindowShop.OnClose -= new WindowShop.ShopAction(OnClosedShop);
+		WindowShop.OnShopChanged -= MarkUpdated;
+		WindowShop.OnClose -= OnClosedShop;
 	}
 
 	public void MarkUpdated() {

@@ -425,7 +425,7 @@ public class WindowShop : LastWindowBehavior<WindowShop>
                 Application.platform == RuntimePlatform.WindowsEditor)
             {
                 // test
-                OnPurchase(itemData as ShopItemData, string.Empty);
+                OnPurchase(itemData, string.Empty);
             }
             else
             {

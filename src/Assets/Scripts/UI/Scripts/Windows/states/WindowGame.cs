@@ -255,7 +255,7 @@ public class WindowGame : LastWindowBehavior<WindowGame> {
 	}
 
 	private GameItem addItemToScene(bool visible, bool selPoolData){
-		GameItem res = this.addItemTo((int)this.currColumn, (int)this.currRow, (int)this.currLayer, visible, selPoolData);
+		GameItem res = this.addItemTo(this.currColumn, this.currRow, this.currLayer, visible, selPoolData);
         this.currColumn++;
         if (this.currColumn > this.btnColumns) {
             this.currColumn = 1;
