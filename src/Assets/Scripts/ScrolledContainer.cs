@@ -28,10 +28,7 @@ public class ScrolledContainer : SwipeDetector {
 		Vector3 pos= scroll.localPosition;
 		float nextPosY= pos.y + deltaY;
 		
-		float u=    topMoveBorder;
-		float d= bottomMoveBorder;
-
-		nextPosY= Mathf.Clamp(nextPosY,d,u);
+		nextPosY= Mathf.Clamp(nextPosY,bottomMoveBorder,topMoveBorder);
 		pos.y=nextPosY;
 		scroll.localPosition=pos;
 		

@@ -176,11 +176,8 @@ public class WindowShop : LastWindowBehavior<WindowShop>
             
             string url = "/shop/android";
             url += "_inf";
-            url += string.Empty;
             
-            string request = url;
-            
-            Singleton<NetworkHelper>.Instance.SendRequest (request, GetShop, false);
+            Singleton<NetworkHelper>.Instance.SendRequest (url, GetShop, false);
         }
         catch
         {

@@ -73,7 +73,7 @@ public class ImageCache : Singleton<ImageCache> {
 			Logging.Log("[ImageCache] LoadSprite done " + url);
 		}
 		catch {
-			Logging.LogWarning("[ImageCache] LoadSprite dropped\nurl: " + url + string.Empty);
+			Logging.LogWarning("[ImageCache] LoadSprite dropped\nurl: " + url);
 			LoadSprite(url, callback, MD5, fileName); // retry
 		}
 	}
@@ -115,9 +115,7 @@ public class ImageCache : Singleton<ImageCache> {
 		}
 
 		string filename = Application.persistentDataPath + "/" + key;
-		Sprite sprit = GetSpriteOnFileSystem(filename, key, MD5);
-
-		return sprit;
+		return GetSpriteOnFileSystem(filename, key, MD5);
 	}
 	
 	private static Sprite GetSpriteOnFileSystem(string filename, string key, string MD5) {
@@ -136,8 +134,7 @@ public class ImageCache : Singleton<ImageCache> {
 			if (exist) {
 				string fileMD5 = GetMd5HashFromFile(filename);
 				if (MD5 == string.Empty || MD5 == fileMD5) {
-					byte[] bytes = null;
-					bytes = File.ReadAllBytes(filename);
+					byte[] bytes = File.ReadAllBytes(filename);
 					if (bytes == null)	{
 						return null;
 					}
