@@ -172,7 +172,7 @@ public class WindowNoLives : WindowBuyBoost
         int lives = Singleton<SaveManager>.Instance.GetLives();
         bool even = true;
         if ( rechargeLifeOpenBtn != null ) {
-            rechargeLifeOpenBtn.SetActive(even || (lives != 5));
+            rechargeLifeOpenBtn.SetActive(even || (lives != SaveManager.MAX_LIVES));
         }
         bool has = lives > 0;
         var prefix = has ? "yes_" : "no_";

@@ -29,7 +29,7 @@ public class LivesCount : MonoBehaviour
     [Signal]
     void NoLives()
     {
-        if (Singleton<SaveManager>.Instance.GetLives() >= 5)
+        if (Singleton<SaveManager>.Instance.GetLives() >= SaveManager.MAX_LIVES)
         {
             AnalyticsHelper.Event(this.name, "max lives");
             LastWindowBehavior<WindowNotification>.Last().MaxLives();
@@ -62,7 +62,7 @@ public class LivesCount : MonoBehaviour
                 lifesPrev.SetText("∞");
                 lifesPrev.gameObject.SetActive(!val);
             }
-            SetHearts(5);
+            SetHearts(SaveManager.MAX_LIVES);
             return;
         }
 

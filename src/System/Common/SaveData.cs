@@ -66,7 +66,7 @@ public class SaveData : System.Object {
 
 		#region Ice cubes data
 		lastUsedLive = DateTime.Now;
-		lives = 5;
+		lives = SaveManager.MAX_LIVES;
 		#endregion
 
 		watchVideo = 0;

@@ -15,7 +15,7 @@ public class SaveManager : Singleton<SaveManager> {
 	public static event Action<bool> onChangeSaveAction; // the profile changed owner (social login); true = a reload follows
 
 	const string SAVE_KEY = "save";
-	const int MAX_LIVES = 5;
+	public const int MAX_LIVES = 5;
 
 	private SaveData data = new SaveData();
 	private bool loaded;
