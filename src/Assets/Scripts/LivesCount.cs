@@ -66,7 +66,7 @@ public class LivesCount : MonoBehaviour
             return;
         }
 
-        int i = Singleton<SaveManager>.Instance.GetLives();
+        int lives = Singleton<SaveManager>.Instance.GetLives();
         if (infIcon != null)
         {
             infIcon.gameObject.SetActive(false);
@@ -76,16 +76,16 @@ public class LivesCount : MonoBehaviour
             infObject.gameObject.SetActive(false);
         if (lifes != null)
         {
-            lifes.SetText(i.ToString());
+            lifes.SetText(lives.ToString());
             lifes.gameObject.SetActive(true);
         }
         if (lifesPrev != null)
         {
-            lifesPrev.SetText((i + 1).ToString());
+            lifesPrev.SetText((lives + 1).ToString());
             lifesPrev.gameObject.SetActive(true);
         }
 
-        SetHearts(i);
+        SetHearts(lives);
     }
 
     private void SetHearts(int lives)

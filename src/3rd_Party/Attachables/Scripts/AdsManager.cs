@@ -141,9 +141,9 @@ public class AdsManager : Singleton<AdsManager>
 		}
 		
 		else if (provider == "UNITY_ADS") {
-			ShowOptions result = new ShowOptions();
-			result.resultCallback += OnVideoEnded;
-			Advertisement.Show(null, result);
+			ShowOptions options = new ShowOptions();
+			options.resultCallback += OnVideoEnded;
+			Advertisement.Show(null, options);
 		}
 		
 		else if (provider == "WOOBI_ADS") {

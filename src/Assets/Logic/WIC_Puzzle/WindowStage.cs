@@ -58,8 +58,8 @@ public class WindowStage : LastWindowBehavior<WindowStage>
 
 	void RequestStages() {
 		try {
-			string rt = "/stages/" + Singleton<SaveManager>.Instance.Language;
-			Singleton<NetworkHelper>.Instance.SendRequest(rt, SetStages);
+			string url = "/stages/" + Singleton<SaveManager>.Instance.Language;
+			Singleton<NetworkHelper>.Instance.SendRequest(url, SetStages);
 		} catch {
 			Logging.LogWarning("[WindowStage] RequestStages dropped");
 		}

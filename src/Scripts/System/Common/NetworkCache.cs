@@ -53,8 +53,8 @@ public class NetworkCache : Singleton<NetworkCache> {
 			return false;
 		}
 		if (_gameCallbackCache.Contains(id)) {
-			var ID = (List<Action<Dictionary<string,object>>>)_gameCallbackCache[id];
-			ID.Add(callback);
+			var list = (List<Action<Dictionary<string,object>>>)_gameCallbackCache[id];
+			list.Add(callback);
 			return true;
 		}
 
